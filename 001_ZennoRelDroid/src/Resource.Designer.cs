@@ -1,0 +1,15 @@
+#pragma warning disable 1591
+
+[assembly: global::Android.Runtime.ResourceDesignerAttribute("ZennoRel.Droid.Resource", IsApplication=true)]
+
+namespace ZennoRel.Droid
+{
+	[global::System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Android.Build.Tasks", "13.1.0.5")]
+	public partial class Resource
+	{
+		static Resource()
+		{
+			global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+		}
+	}
+}
