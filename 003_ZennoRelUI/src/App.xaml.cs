@@ -2,7 +2,9 @@ using FFImageLoading;
 using FFImageLoading.Config;
 using FormsToolkit;
 using ZennoRel.Portable.Interfaces;
+using ZennoRel.Abstractions;
 using ZennoRel.Localization;
+using ZennoRel.Portable.Messaging;
 using ZennoRel.Portable.Setup;
 using ZennoRel.UI.Pages;
 using ZennoRel.UI.Pages.MainTabs;
@@ -45,6 +47,9 @@ namespace ZennoRel.UI
         }
 
 
+        /// <summary>
+        /// The navigation stack that hosts the main tabs; the pages the tabs open are pushed on it.
+        /// </summary>
         public INavigation Navigation { get; set; }
 
         public INavigationService NavigationService
@@ -54,6 +59,11 @@ namespace ZennoRel.UI
                 return AppContainer.Current.Resolve<INavigationService>();
             }
         }
+
+        /// <summary>
+        /// App-wide display settings and the contact details the profile page shows.
+        /// </summary>
+        public static GlobalSettings Settings => GlobalSettings.Instance;
 
         #endregion
 
@@ -131,6 +141,7 @@ namespace ZennoRel.UI
             m_IsInitialized = false;
             // Clears m_ListenersInitialized so the next OnResume subscribes again.
             TearDownMessagingListeners();
+            CrossConnectivity.Current.ConnectivityChanged -= ConnectivityChanged;
 
             // Stored in UTC to match the check in OnResume. For example, backgrounded at 10:00 and
             // resumed at 10:04 keeps the page; resumed at 10:06 returns to the splash page.
@@ -142,6 +153,8 @@ namespace ZennoRel.UI
         {
             InitAppCenter();
 
+            SettingsViewModel.IsConnected = CrossConnectivity.Current.IsConnected;
+            CrossConnectivity.Current.ConnectivityChanged += ConnectivityChanged;
             InitMessagingListeners();
             AppInitializer.MessageCenter.Subscribe();
 
@@ -297,6 +310,32 @@ namespace ZennoRel.UI
                 await Current.NavigationProxy.PopModalAsync(true);
             });
 
+            //Navigations within the main tabs
+            MessagingService.Current.Subscribe("navigate_preferences", (m) =>
+            {
+                PushOnTabs(() => new SettingsPage());
+            });
+
+            MessagingService.Current.Subscribe("navigate_about", (m) =>
+            {
+                PushOnTabs(() => new AboutPage());
+            });
+
+            MessagingService.Current.Subscribe("navigate_filter_page", (m) =>
+            {
+                PushOnTabs(() => new NotificationFiltersPage(false));
+            });
+
+            MessagingService.Current.Subscribe("navigate_filter_subpage", (m) =>
+            {
+                PushOnTabs(() => new NotificationFiltersPage(true));
+            });
+
+            MessagingService.Current.Subscribe<MemberLoadedMessageArg>("move_to_downline_profile", (m, e) =>
+            {
+                PushOnTabs(() => new ProfilePage(e));
+            });
+
             m_ListenersInitialized = true;
         }
 
@@ -317,6 +356,23 @@ namespace ZennoRel.UI
             catch (Exception)
             {
             }
+        }
+
+        /// <summary>
+        /// Pushes the page on the stack that hosts the main tabs, on the main thread, since the
+        /// view models send these messages from any thread. Nothing happens before the tabs exist.
+        /// </summary>
+        private void PushOnTabs(Func<Page> createPage)
+        {
+            Device.BeginInvokeOnMainThread(async () =>
+            {
+                if (Navigation == null)
+                {
+                    return;
+                }
+
+                await NavigationService.PushAsync(Navigation, createPage());
+            });
         }
 
         private void NavigateToLoginOrSplash()
@@ -340,7 +396,7 @@ namespace ZennoRel.UI
             MessagingService.Current.Unsubscribe<MessagingServiceQuestion>("question");
             MessagingService.Current.Unsubscribe<MessagingServiceAlert>("message");
             MessagingService.Current.Unsubscribe<MessagingServiceChoice>("choice");
-            MessagingService.Current.Unsubscribe("navigate_to_error_page");
+            MessagingService.Current.Unsubscribe<string>("navigate_to_error_page");
             MessagingService.Current.Unsubscribe("navigate_login");
             MessagingService.Current.Unsubscribe("navigate_main_tabs");
             MessagingService.Current.Unsubscribe("navigate_splash");
@@ -349,6 +405,11 @@ namespace ZennoRel.UI
             MessagingService.Current.Unsubscribe("login_trouble_page");
             MessagingService.Current.Unsubscribe("pop_login_trouble_page");
             MessagingService.Current.Unsubscribe("navigate_app_retirement");
+            MessagingService.Current.Unsubscribe("navigate_preferences");
+            MessagingService.Current.Unsubscribe("navigate_about");
+            MessagingService.Current.Unsubscribe("navigate_filter_page");
+            MessagingService.Current.Unsubscribe("navigate_filter_subpage");
+            MessagingService.Current.Unsubscribe<MemberLoadedMessageArg>("move_to_downline_profile");
 
             m_ListenersInitialized = false;
         }

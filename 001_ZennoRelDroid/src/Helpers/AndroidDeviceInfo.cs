@@ -70,7 +70,7 @@ namespace ZennoRel.Droid.Helpers
 				}
 				catch (Exception ex)
 				{
-					Log.Warn("DeviceInfo", "Unable to get m_Id: " + ex);
+					Android.Util.Log.Warn("DeviceInfo", "Unable to get m_Id: " + ex);
 				}
 				return m_Id;
 			}

@@ -73,7 +73,7 @@ namespace ZennoRel.Droid.Helpers
             }
             catch (Exception ex)
             {
-                Log.Error(GetType().Name, ex.Message);
+                Android.Util.Log.Error(GetType().Name, ex.Message);
             }
         }
 
@@ -97,7 +97,7 @@ namespace ZennoRel.Droid.Helpers
             }
             catch (Exception ex)
             {
-                Log.Error(GetType().Name, ex.Message);
+                Android.Util.Log.Error(GetType().Name, ex.Message);
             }
         }
     }

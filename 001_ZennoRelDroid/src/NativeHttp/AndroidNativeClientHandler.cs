@@ -115,4 +115,91 @@ namespace ZennoRel.Droid.NativeHttp
 			return Javax.Net.Ssl.HttpsURLConnection.DefaultHostnameVerifier.Verify(hostname, session);
 		}
 	}
+
+	/// <summary>
+	/// Sends each request through OkHttp on a client of its own (UnsafeOkHttpClient), and turns
+	/// OkHttp's response into an HttpResponseMessage. Cancelling the request cancels the call.
+	/// </summary>
+	public class AndroidNativeClientHandler : HttpMessageHandler
+	{
+		readonly OkHttpClient m_Client = new UnsafeOkHttpClient().Client;
+
+		protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, System.Threading.CancellationToken cancellationToken)
+		{
+			var method = request.Method.Method.ToUpperInvariant();
+			RequestBody body = null;
+			if (request.Content != null)
+			{
+				var bytes = await request.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
+				var contentType = request.Content.Headers.ContentType;
+				body = RequestBody.Create(contentType == null ? null : Square.OkHttp.MediaType.Parse(contentType.ToString()), bytes);
+			}
+			else if (method == "POST" || method == "PUT" || method == "PATCH")
+			{
+				// OkHttp requires a body for these methods; an empty one stands for none.
+				body = RequestBody.Create(null, new byte[0]);
+			}
+
+			var builder = new Request.Builder()
+				.Url(request.RequestUri.AbsoluteUri)
+				.Method(method, body);
+
+			foreach (var header in request.Headers)
+				builder.AddHeader(header.Key, string.Join(HeaderSeparator(header.Key), header.Value));
+
+			if (request.Content != null)
+			{
+				foreach (var header in request.Content.Headers)
+				{
+					// The body already carries its type and length.
+					if (header.Key == "Content-Type" || header.Key == "Content-Length")
+						continue;
+					builder.AddHeader(header.Key, string.Join(HeaderSeparator(header.Key), header.Value));
+				}
+			}
+
+			cancellationToken.ThrowIfCancellationRequested();
+
+			var call = m_Client.NewCall(builder.Build());
+			var callback = new OkTaskCallback();
+			Response response;
+			using (cancellationToken.Register(() => call.Cancel()))
+			{
+				call.Enqueue(callback);
+				try
+				{
+					response = await callback.Task.ConfigureAwait(false);
+				}
+				catch (JavaIOException) when (cancellationToken.IsCancellationRequested)
+				{
+					throw new OperationCanceledException(cancellationToken);
+				}
+			}
+
+			var message = new HttpResponseMessage((HttpStatusCode)response.Code())
+			{
+				RequestMessage = request,
+				ReasonPhrase = response.Message(),
+				Content = new ByteArrayContent(response.Body()?.Bytes() ?? new byte[0])
+			};
+
+			var headers = response.Headers();
+			foreach (var name in headers.Names())
+			{
+				var values = headers.Values(name);
+				if (!message.Headers.TryAddWithoutValidation(name, values))
+					message.Content.Headers.TryAddWithoutValidation(name, values);
+			}
+
+			return message;
+		}
+
+		/// <summary>
+		/// User-Agent values are product tokens and are joined with spaces; other headers with commas.
+		/// </summary>
+		static string HeaderSeparator(string name)
+		{
+			return name == "User-Agent" ? " " : ", ";
+		}
+	}
 }

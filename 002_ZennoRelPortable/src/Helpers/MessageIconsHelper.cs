@@ -17,7 +17,8 @@ namespace ZennoRel.Portable.Helpers
             if (imageUrl.Contains("no_messages"))
                 return categoryId;
 
-            // If either key is missing, IndexOf returns -1 and Substring throws.
+            // If either key is missing, IndexOf returns -1 and Substring throws; a parent
+            // category's fixed icon name never gets here.
             int startIndex = imageUrl.IndexOf(categoryKey) + categoryKey.Length;
             int endIndex = imageUrl.IndexOf(imageTypeKey);
             categoryId = imageUrl.Substring(startIndex, endIndex - startIndex);
@@ -208,6 +209,10 @@ namespace ZennoRel.Portable.Helpers
 
             if (categoryImageUrlFromServer.Contains("filters_applied"))
                 return "a280_filters_applied.png";
+
+            // A parent category passes its fixed icon name instead of a URL and keeps it.
+            if (categoryImageUrlFromServer.Contains("a280_category_all"))
+                return "a280_category_all";
 
             string categoryId = GetCategoryId(categoryImageUrlFromServer);
 

@@ -74,7 +74,8 @@ namespace ZennoRel.Portable.Helpers
 			// codes, including empty, fall through to the default.
 			if (countryCode.Length > 2)
 				throw new ArgumentException("Invalid CountryCode", nameof(countryCode));
-			switch (countryCode)
+			// The sign-in claim gives the code in lower case ("ca"), so it is compared upper-cased.
+			switch (countryCode.ToUpperInvariant())
 			{
 				//Europe
 				case "GB":

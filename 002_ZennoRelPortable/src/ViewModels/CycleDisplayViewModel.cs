@@ -88,7 +88,7 @@ namespace ZennoRel.Portable.ViewModels
                 IndicatorPercentage += leftPerTick;
                 // Each tick waits 30 ms on iOS and 15 ms elsewhere, so a full sweep takes about
                 // 0.6 s or 0.3 s.
-                var millisecondsDelay = Device.RuntimePlatform == Device.iOS ? 30 : 15;
+                var millisecondsDelay = Xamarin.Forms.Device.RuntimePlatform == Xamarin.Forms.Device.iOS ? 30 : 15;
                 await Task.Delay(millisecondsDelay);
             }
         }

@@ -260,7 +260,7 @@ namespace ZennoRel.Portable.ViewModels
                     return;
 
                 Message = string.Empty;
-                Device.BeginInvokeOnMainThread(() => { IsBusy = true; });
+                Xamarin.Forms.Device.BeginInvokeOnMainThread(() => { IsBusy = true; });
 
                 // Both-blank is checked first so the user gets one combined message rather than
                 // two.
@@ -304,7 +304,7 @@ namespace ZennoRel.Portable.ViewModels
             }
             finally
             {
-                Device.BeginInvokeOnMainThread(() => { IsBusy = false; });
+                Xamarin.Forms.Device.BeginInvokeOnMainThread(() => { IsBusy = false; });
             }
         }
 

@@ -339,7 +339,7 @@ namespace ZennoRel.Portable.ViewModels
 			// The bound collections are changed on the main thread because the delete continues
 			// after awaits that may resume elsewhere. The stored copy is flagged as deleted, not
 			// removed, so a later merge keeps it hidden.
-			Device.BeginInvokeOnMainThread(() =>
+			Xamarin.Forms.Device.BeginInvokeOnMainThread(() =>
 			{
 				// The master list entry is only flagged, so filters and member pages built later
 				// skip it. The visible lists drop the row at once.
@@ -538,7 +538,7 @@ namespace ZennoRel.Portable.ViewModels
 				if (!NeedsToRefresh(TimeSpan.FromSeconds(10)))
 					return;
 
-				Device.BeginInvokeOnMainThread(() => IsBusy = true);
+				Xamarin.Forms.Device.BeginInvokeOnMainThread(() => IsBusy = true);
 				// The request always asks for the last 31 days, matching the cut-off in IsTooOld.
 				// Messages older than that are neither fetched nor kept.
 				var goBackDate = DateTime.UtcNow.Subtract(TimeSpan.FromDays(31));
@@ -590,7 +590,7 @@ namespace ZennoRel.Portable.ViewModels
 			}
 			finally
 			{
-				Device.BeginInvokeOnMainThread(() => IsBusy = false);
+				Xamarin.Forms.Device.BeginInvokeOnMainThread(() => IsBusy = false);
 			}
 		}
 

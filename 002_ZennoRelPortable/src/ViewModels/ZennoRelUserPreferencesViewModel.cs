@@ -254,7 +254,7 @@ namespace ZennoRel.Portable.ViewModels
       try
       {
         // IsBusy is set and cleared on the main thread because the load can resume off it.
-        Device.BeginInvokeOnMainThread(() => IsBusy = true);
+        Xamarin.Forms.Device.BeginInvokeOnMainThread(() => IsBusy = true);
 
         // A non-empty list is reused for 30 minutes; reloading only happens when the list is empty
         // or the refresh check says it is due.
@@ -293,7 +293,7 @@ namespace ZennoRel.Portable.ViewModels
       }
       finally
       {
-        Device.BeginInvokeOnMainThread(() => IsBusy = false);
+        Xamarin.Forms.Device.BeginInvokeOnMainThread(() => IsBusy = false);
       }
     }
 

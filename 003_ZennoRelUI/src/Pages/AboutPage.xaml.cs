@@ -2,7 +2,6 @@ using Autofac;
 using MobileApps.Core;
 using ZennoRel.Portable.Interfaces;
 using ZennoRel.Portable.Setup;
-using ZennoRel.Portable.Streams;
 using Plugin.Connectivity;
 using Xamarin.Forms;
 using MobileApps.UI.Core.Controls;

@@ -18,7 +18,7 @@ namespace ZennoRel.UI.Pages
         /// </summary>
         public ILoginTroubleViewModel Model
         {
-            get { return m_ViewModel ?? (m_ViewModel = Setup.AppContainer.Current.Resolve<ILoginTroubleViewModel>()); }
+            get { return m_ViewModel ?? (m_ViewModel = Portable.Setup.AppContainer.Current.Resolve<ILoginTroubleViewModel>()); }
         }
         private App BellatroApp
         {

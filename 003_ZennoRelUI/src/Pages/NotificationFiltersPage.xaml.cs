@@ -1,8 +1,6 @@
 using Autofac;
 using FormsToolkit;
 using ZennoRel.Portable.Interfaces;
-using ZennoRel.Portable.Models;
-using ZennoRel.Resx;
 using ZennoRel.Portable.Setup;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

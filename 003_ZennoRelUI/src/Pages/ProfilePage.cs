@@ -1,8 +1,15 @@
 using System;  
+using Autofac;
+using MvvmHelpers;
 using ZennoRel.Abstractions;
+using ZennoRel.Portable.Helpers;
+using ZennoRel.Portable.Interfaces;
+using ZennoRel.Portable.Messaging;
+using ZennoRel.Portable.Setup;
+using ZennoRel.Portable.ViewModels;
 using ZennoRel.UI.Controls;
+using ZennoRel.UI.Views;
 using ZennoRel.Models;
-using ZennoRel.Localize;
 using Xamarin.Forms;  
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Device = Xamarin.Forms.Device;
@@ -19,7 +26,168 @@ namespace ZennoRel.UI.Pages
             // selector share this colour.
             m_ProfileMainBackground.BackgroundColor = Color.FromHex((App.Settings.SurveyAppearanceLocalNotifications[1].ToString()));
             m_GridSelector.BackgroundColor = Color.FromHex((App.Settings.SurveyAppearanceLocalNotifications[1].ToString()));
+
+            m_pullDownRefreshLabel.Text = "Pull down to refresh";
+            m_StatsButton.Text = "Stats";
+            m_NotificationsButton.Text = "Notifications";
+            m_bottomSheetPhone.Text = "Call";
+            m_bottomSheetText.Text = "Send a text";
+            m_bottomSheetEmail.Text = "Send an email";
         }
+
+        /// <summary>
+        /// A downline member's profile; the parameterless page is the my-profile tab, which shows
+        /// the signed-in member.
+        /// </summary>
+        public ProfilePage(MemberLoadedMessageArg memberLoadModel) : this()
+        {
+            MemberLoadModel = memberLoadModel;
+        }
+
+        #region Fields
+
+        private MemberLoadedMessageArg m_MemberLoadModel;
+
+        #endregion
+
+        #region Properties
+
+        /// <summary>
+        /// Resolved from the container on every read; the toolbar and the pull to refresh bind
+        /// through it.
+        /// </summary>
+        public IMemberViewModel MemberModel => AppContainer.Current.Resolve<IMemberViewModel>();
+
+        public INotificationsViewModel NoteModel => AppContainer.Current.Resolve<INotificationsViewModel>();
+
+        /// <summary>
+        /// The member shown and whether it is a downline member. Setting it rebuilds the sections.
+        /// </summary>
+        public MemberLoadedMessageArg MemberLoadModel
+        {
+            get { return m_MemberLoadModel; }
+            private set
+            {
+                m_MemberLoadModel = value;
+                ShowMember();
+                OnPropertyChanged();
+                OnPropertyChanged(nameof(IsDownline));
+                OnPropertyChanged(nameof(Messages));
+            }
+        }
+
+        public bool IsDownline => m_MemberLoadModel != null && m_MemberLoadModel.IsDownline;
+
+        /// <summary>
+        /// The notifications about the member shown.
+        /// </summary>
+        public ObservableRangeCollection<SingleNotificationViewModel> Messages =>
+            IsDownline ? NoteModel.NotificationsForDownlineMember : NoteModel.NotificationsForProfileScreen;
+
+        App BellatroApp => (App)Xamarin.Forms.Application.Current;
+
+        #endregion
+
+        #region Method Overrides
+
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+
+            // The tab shows whoever is signed in; that member's model is replaced after a sign-out.
+            if (!IsDownline && (m_MemberLoadModel == null || m_MemberLoadModel.Model != MemberModel.SignedInMember))
+            {
+                MemberLoadModel = new MemberLoadedMessageArg { IsDownline = false, Model = MemberModel.SignedInMember };
+            }
+            else
+            {
+                // The lists are replaced when the notifications are torn down.
+                OnPropertyChanged(nameof(Messages));
+            }
+
+            BellatroApp.Analytics.TrackScreen(IsDownline ? "DownlineProfile" : "Profile");
+        }
+
+        /// <summary>
+        /// Back closes an open contact sheet before it leaves the page.
+        /// </summary>
+        protected override bool OnBackButtonPressed()
+        {
+            if (m_bottomSheet.IsVisible)
+            {
+                m_bottomSheet.Close();
+                return true;
+            }
+
+            return base.OnBackButtonPressed();
+        }
+
+        #endregion
+
+        #region Private Methods
+
+        /// <summary>
+        /// The profile section goes in the header; the cycle status and, where the member's
+        /// country has them, the double PIB and team builders sections go in the stats pane.
+        /// </summary>
+        private void ShowMember()
+        {
+            m_ParentStack.Children.Clear();
+            m_StackLayout.Children.Clear();
+
+            var member = m_MemberLoadModel?.Model;
+            if (member == null)
+            {
+                return;
+            }
+
+            // A downline page is titled with the member's name; the tab has its own title.
+            if (m_MemberLoadModel.IsDownline)
+            {
+                Title = member.RecognitionName;
+            }
+
+            m_ParentStack.Children.Add(new ProfileSectionView(m_MemberLoadModel));
+            m_StackLayout.Children.Add(new CycleStatusView(member));
+
+            var countryCode = AppContainer.Current.Resolve<ISettingsViewModel>().CountryCode ?? string.Empty;
+            if (countryCode.ShouldShowDoublePibs())
+            {
+                m_StackLayout.Children.Add(new DoublePibView(member));
+            }
+
+            if (countryCode.ShouldShowTeamBuildersClub())
+            {
+                m_StackLayout.Children.Add(new TeamBuilderView(member));
+            }
+        }
+
+        /// <summary>
+        /// The stats pane and the notifications list share the space under the two buttons; the
+        /// button of the pane on show is the filled one.
+        /// </summary>
+        private void ShowStats(bool showStats)
+        {
+            m_RefreshLayout.IsVisible = showStats;
+            m_NotificationsListView.IsVisible = !showStats;
+            m_StatsButton.Style = (Style)Xamarin.Forms.Application.Current.Resources[showStats ? "BellatroBlueButton280" : "BellatroBlueTextButton280"];
+            m_NotificationsButton.Style = (Style)Xamarin.Forms.Application.Current.Resources[showStats ? "BellatroBlueTextButton280" : "BellatroBlueButton280"];
+        }
+
+        private void OnStatsButtonClicked(object sender, EventArgs e) => ShowStats(true);
+
+        private void OnNotificationsButtonClicked(object sender, EventArgs e) => ShowStats(false);
+
+        /// <summary>
+        /// Clearing the selection lets the same row be selected again.
+        /// </summary>
+        private void OnItemSelected(object sender, SelectedItemChangedEventArgs e) =>
+            m_NotificationsListView.SelectedItem = null;
+
+        private void OnItemTapped(object sender, ItemTappedEventArgs e) =>
+            m_NotificationsListView.SelectedItem = null;
+
+        #endregion
 
         /// <summary>
         /// This is an async void event handler, so an exception thrown by PopupAsync is not
@@ -31,6 +199,7 @@ namespace ZennoRel.UI.Pages
             // at those times.
             if (m_GridSelector.IsEnabled)
             {
+                GlobalSettings.Instance.SetContactDetails(MemberLoadModel.Model);
                 // Any sender that is not an ImageButton throws on this cast, and a null StyleId
                 // throws on Equals. Each branch sets the title, the description and all three
                 // action rows, so no state is left over from an earlier opening.

@@ -1,8 +1,12 @@
 using System.Collections.Generic;
+using Autofac;
 using FFImageLoading.Cache;
 using FFImageLoading.Forms;
 using FFImageLoading.Transformations;
+using ZennoRel.Portable.Interfaces;
+using ZennoRel.Portable.Setup;
 using ZennoRel.UI.Controls;
+using ZennoRel.UI.ViewCells;
 using MobileApps.UI.Core.Controls;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;
@@ -12,7 +16,69 @@ namespace ZennoRel.UI.Pages
 {
     public partial class SettingsPage : ContentPage
     {
+        #region Fields
+
+        private SettingsPage m_Page;
+
+        private CachedImage m_Image;
+
+        #endregion
+
+        #region Constructor
+
+        public SettingsPage()
+        {
+            InitializeComponent();
+        }
+
+        #endregion
+
+        #region Properties
+
+        /// <summary>
+        /// Resolved from the container on every read; every binding on the page goes through it.
+        /// </summary>
+        public IZennoRelUserPreferencesViewModel Model => AppContainer.Current.Resolve<IZennoRelUserPreferencesViewModel>();
+
+        App BellatroApp => (App)Xamarin.Forms.Application.Current;
+
+        #endregion
+
+        #region Method Overrides
+
+        /// <summary>
+        /// Loads the member's settings each time the page shows (the view model keeps them for 30
+        /// minutes), and reloads the profile picture once after it was changed.
+        /// </summary>
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+
+            if (Model.LoadSettings.CanExecute(null))
+            {
+                Model.LoadSettings.Execute(null);
+            }
+
+            if (Model.SettingsPageNeedsToUpdateImage)
+            {
+                m_Image.ReloadImage();
+                Model.SettingsPageNeedsToUpdateImage = false;
+            }
+
+            BellatroApp.Analytics.TrackScreen("Settings");
+        }
+
+        #endregion
+
         #region Layout
+
+        /// <summary>
+        /// One row of the settings list: a member setting (FidoMemberSetting).
+        /// </summary>
+        private object LoadDataTemplate()
+        {
+            return new SettingViewCell();
+        }
 
         /// <summary>
         /// Builds the whole layout in code. The content stack and busy stack share the single grid
@@ -93,12 +159,12 @@ namespace ZennoRel.UI.Pages
 
             var privacyLabel = CreateOptionLabel("PrivacyPolicyLabel");
             privacyLabel.SetBinding(Label.TextProperty, new Binding("Model.PrivacyAndCookiesPolicyText", source: this));
-            headerStack.Children.Add(CreateOptionRow("Terms", "Model.NavigateToPrivacyPolicy", privacyLabel, new Thickness(15, 10, 0, 10)));
+            headerStack.Children.Add(CreateOptionRow("PrivacyPolicy", "Model.NavigateToPrivacyPolicy", privacyLabel, new Thickness(15, 10, 0, 10)));
             headerStack.Children.Add(CreateDivider((Color)FindResource("BelsatorLightGray")));
 
             var termsLabel = CreateOptionLabel("TermsLabel");
             termsLabel.Text = "Terms of Use";
-            headerStack.Children.Add(CreateOptionRow("About", "Model.NavigateToTerms", termsLabel, new Thickness(15, 10, 0, 15)));
+            headerStack.Children.Add(CreateOptionRow("Terms", "Model.NavigateToTerms", termsLabel, new Thickness(15, 10, 0, 15)));
 
             var notificationHeader = new SettingsSectionHeader
             {
@@ -159,7 +225,7 @@ namespace ZennoRel.UI.Pages
                 HorizontalOptions = LayoutOptions.Fill,
                 VerticalOptions = LayoutOptions.Start,
                 BackgroundColor = Color.White,
-                AutomationId = "Signout",
+                AutomationId = "ChangeProfile",
                 Margin = new Thickness(0),
                 Padding = new Thickness(15, 15, 0, 15)
             };

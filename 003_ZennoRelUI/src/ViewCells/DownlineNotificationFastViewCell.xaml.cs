@@ -107,7 +107,7 @@ namespace ZennoRel.UI.ViewCells
 
 		void SetupContextMenu(SingleNotificationViewModel model)
 		{
-			// A new Delete item is added on every SetupCell call, including for recycled cells.
+			// SetupCell runs on every binding change, recycled cells included; clearing first keeps one Delete item.
 			var delete = new MenuItem { Text = "Delete", IsDestructive = true }; // red background
 			delete.SetBinding(MenuItem.CommandParameterProperty, new Binding("."));
 			delete.Clicked +=async delegate 
@@ -125,6 +125,7 @@ namespace ZennoRel.UI.ViewCells
 
 			};
 
+			ContextActions.Clear();
 			ContextActions.Add(delete);
 		}
 

@@ -1,0 +1,156 @@
+// Stand-in for Mono.Android's Android.App: Activity (its lifecycle driven by the device program through
+// the Perform* entry points, as Android's activity thread would), the application context, the
+// [Activity] attribute and the notification manager.
+using System;
+using System.Collections.Generic;
+using Android.Content;
+using Android.Content.PM;
+using Android.OS;
+
+namespace Android.App
+{
+	[AttributeUsage(AttributeTargets.Class)]
+	public sealed class ActivityAttribute : Attribute
+	{
+		public bool MainLauncher { get; set; }
+		public ConfigChanges ConfigurationChanges { get; set; }
+	}
+
+	/// <summary>The app's process-wide context.</summary>
+	public class Application : Context
+	{
+		static readonly Application s_Context = new Application();
+
+		public static Context Context => s_Context;
+	}
+
+	public class Activity : Context
+	{
+		readonly Android.Content.Res.Resources m_Resources = new Android.Content.Res.Resources();
+
+		public virtual ScreenOrientation RequestedOrientation { get; set; } = ScreenOrientation.Unspecified;
+
+		public Android.Content.Res.Resources Resources => m_Resources;
+
+		/// <summary>Set once Finish has run: the activity is going away.</summary>
+		public bool IsFinishing { get; private set; }
+
+		public virtual void Finish()
+		{
+			IsFinishing = true;
+		}
+
+		public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, [Android.Runtime.GeneratedEnum] Permission[] grantResults)
+		{
+		}
+
+		/// <summary>Android's default: back leaves (finishes) the activity.</summary>
+		public virtual void OnBackPressed()
+		{
+			Finish();
+		}
+
+		protected virtual void OnCreate(Bundle savedInstanceState)
+		{
+		}
+
+		protected virtual void OnStart()
+		{
+		}
+
+		protected virtual void OnResume()
+		{
+		}
+
+		protected virtual void OnPause()
+		{
+		}
+
+		protected virtual void OnStop()
+		{
+		}
+
+		protected virtual void OnDestroy()
+		{
+		}
+
+		// Entry points the device program calls where Android's activity thread would.
+		public void PerformCreate(Bundle b) => OnCreate(b);
+
+		public void PerformStart() => OnStart();
+
+		public void PerformResume() => OnResume();
+
+		public void PerformPause() => OnPause();
+
+		public void PerformStop() => OnStop();
+
+		public void PerformDestroy() => OnDestroy();
+	}
+
+	public enum NotificationImportance
+	{
+		None = 0,
+		Min = 1,
+		Low = 2,
+		Default = 3,
+		High = 4,
+		Max = 5
+	}
+
+	public class NotificationChannel : Java.Lang.Object
+	{
+		public NotificationChannel(string id, string name, NotificationImportance importance)
+		{
+			Id = id;
+			Name = name;
+			Importance = importance;
+		}
+
+		public string Id { get; }
+		public string Name { get; }
+		public NotificationImportance Importance { get; }
+		public string Description { get; set; }
+	}
+
+	/// <summary>Keeps the app's notification channels by id; creating one again replaces its texts.</summary>
+	public class NotificationManager : Java.Lang.Object
+	{
+		internal static readonly NotificationManager Instance = new NotificationManager();
+
+		readonly Dictionary<string, NotificationChannel> m_Channels = new Dictionary<string, NotificationChannel>();
+
+		public void CreateNotificationChannel(NotificationChannel channel)
+		{
+			if (channel == null) throw new ArgumentNullException(nameof(channel));
+			lock (m_Channels) m_Channels[channel.Id] = channel;
+		}
+	}
+}
+
+namespace Android.App
+{
+	/// <summary>Declares a service in the manifest.</summary>
+	[AttributeUsage(AttributeTargets.Class)]
+	public sealed class ServiceAttribute : Attribute
+	{
+		public bool Exported { get; set; }
+	}
+
+	/// <summary>The intents a service or activity answers.</summary>
+	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+	public sealed class IntentFilterAttribute : Attribute
+	{
+		public IntentFilterAttribute(string[] actions)
+		{
+			Actions = actions;
+		}
+
+		public string[] Actions { get; }
+	}
+
+	/// <summary>A component without a screen; the app's context.</summary>
+	public abstract class Service : Context
+	{
+	}
+}

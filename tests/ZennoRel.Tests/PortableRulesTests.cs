@@ -1,0 +1,79 @@
+using System;
+using System.Net;
+using Xunit;
+using ZennoRel.Portable.Enums;
+using ZennoRel.Portable.Extensions;
+using ZennoRel.Portable.Helpers;
+
+namespace ZennoRel.Tests
+{
+	public class PortableRulesTests
+	{
+		[Theory]
+		[InlineData(HttpStatusCode.OK, ResponseStatusCode.Success)]
+		[InlineData(HttpStatusCode.NoContent, ResponseStatusCode.Success)]
+		[InlineData(HttpStatusCode.RequestTimeout, ResponseStatusCode.Offline)]
+		[InlineData(HttpStatusCode.ServiceUnavailable, ResponseStatusCode.Offline)]
+		[InlineData(HttpStatusCode.GatewayTimeout, ResponseStatusCode.Offline)]
+		[InlineData(HttpStatusCode.NotImplemented, ResponseStatusCode.NotImplemented)]
+		[InlineData(HttpStatusCode.Unauthorized, ResponseStatusCode.Exception)]
+		[InlineData(HttpStatusCode.Created, ResponseStatusCode.Exception)]
+		public void ToResponseStatusCode_MapsEachStatusToItsResult(HttpStatusCode status, ResponseStatusCode expected)
+		{
+			Assert.Equal(expected, status.ToResponseStatusCode());
+		}
+
+		[Theory]
+		[InlineData(26 * 3600, " 1d")]
+		[InlineData(3 * 3600 + 60, " 3h")]
+		[InlineData(5 * 60 + 5, " 5m")]
+		[InlineData(30, " 30s")]
+		[InlineData(5, " now")]
+		[InlineData(-120, " now")]
+		public void ToNotificationDateString_ShowsTheLargestWholeUnit(int secondsAgo, string expected)
+		{
+			Assert.Equal(expected, DateTime.UtcNow.AddSeconds(-secondsAgo).ToNotificationDateString());
+		}
+
+		[Theory]
+		[InlineData("US", true, true)]
+		[InlineData("AU", true, true)]
+		[InlineData("GB", true, false)]
+		[InlineData("gb", true, false)]
+		[InlineData("MX", true, false)]
+		[InlineData("JP", true, false)]
+		[InlineData("ZZ", true, true)]
+		[InlineData("", true, true)]
+		public void CountryRules_DecideTheProfileSections(string countryCode, bool doublePibs, bool teamBuildersClub)
+		{
+			Assert.Equal(doublePibs, countryCode.ShouldShowDoublePibs());
+			Assert.Equal(teamBuildersClub, countryCode.ShouldShowTeamBuildersClub());
+		}
+
+		[Fact]
+		public void CountryRules_RejectACodeLongerThanTwoLetters()
+		{
+			Assert.Throws<ArgumentException>(() => "USA".ShouldShowDoublePibs());
+			Assert.Throws<ArgumentException>(() => "USA".ShouldShowTeamBuildersClub());
+		}
+
+		[Theory]
+		[InlineData("https://messaging.qa4.pulse-api.example/api/v2/Image/GetCategoryImage?categoryId=16&categoryImageType=1", "a280_cat_PRO9_QA16_personal.png")]
+		[InlineData("https://messaging.qa4.pulse-api.example/api/v2/Image/GetCategoryImage?categoryId=24&categoryImageType=2", "a280_cat_PRO14_QA24_team.png")]
+		[InlineData("https://messaging.qa4.pulse-api.example/api/v2/Image/GetCategoryImage?categoryId=9&categoryImageType=1", "")]
+		[InlineData("https://messaging.stg.pulse-api.example/api/v2/Image/GetCategoryImage?categoryId=9&categoryImageType=3", "a280_cat_PRO9_QA16_personal.png")]
+		[InlineData("https://messaging.stg.pulse-api.example/api/v2/Image/GetCategoryImage?categoryId=13&categoryImageType=2", "a280_cat_PRO13_QA20_team.png")]
+		[InlineData("https://messaging.service.example/api/v2/Image/GetCategoryImage?categoryId=16&categoryImageType=1", "a280_cat_PRO16_QA23_personal.png")]
+		[InlineData("https://messaging.service.example/api/v2/Image/GetCategoryImage?categoryId=15&categoryImageType=2", "a280_cat_PROD15_QA22_team.png")]
+		[InlineData("https://messaging.service.example/api/v2/Image/GetCategoryImage?categoryId=3&categoryImageType=2", "a280_cat_3_team.png")]
+		[InlineData("https://messaging.service.example/api/v2/Image/GetCategoryImage?categoryId=10&categoryImageType=1", "")]
+		[InlineData("no_messages", "a280_no_messages_blue.png")]
+		[InlineData("last_message", "a280_last_message.png")]
+		[InlineData("filters_applied", "a280_filters_applied.png")]
+		[InlineData("a280_category_all", "a280_category_all")]
+		public void GetEmbeddedIconsFilename_PicksTheIconForTheUrl(string url, string expected)
+		{
+			Assert.Equal(expected, url.GetEmbeddedIconsFilename());
+		}
+	}
+}

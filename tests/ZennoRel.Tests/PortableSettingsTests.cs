@@ -1,0 +1,101 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Android.App;
+using MobileApps.Core.DataObjects;
+using MobileApps.Core.Identity;
+using Xunit;
+using ZennoRel.Portable.Interfaces;
+
+namespace ZennoRel.Tests
+{
+	/// <summary>
+	/// Helpers.Settings over the Plugin.Settings stand-in, which keeps its file in the device's data
+	/// folder; the collection keeps tests that move that folder from running at the same time.
+	/// </summary>
+	[Collection("DeviceHost")]
+	public class PortableSettingsTests : IDisposable
+	{
+		sealed class Environment : IEnvironmentConfigurations
+		{
+			public string AzureHubUrl => "Endpoint=sb://hub.test/";
+
+			public EndpointInfo EndpointConfig => new EndpointInfo
+			{
+				CurrentBaseUrl = "https://messaging.service.example/api/v2/",
+				CurrentEnvironment = "Prod",
+				CurrentIdentityServerUrl = "https://sts.service.example/core"
+			};
+
+			public bool ShouldShowReturnToLoginButton => false;
+		}
+
+		readonly string m_OldDataFolder = DeviceHost.DataFolder;
+		readonly string m_Folder = Directory.CreateTempSubdirectory("zennorel-settings-").FullName;
+
+		public PortableSettingsTests()
+		{
+			DeviceHost.DataFolder = m_Folder;
+		}
+
+		public void Dispose()
+		{
+			DeviceHost.DataFolder = m_OldDataFolder;
+			try { Directory.Delete(m_Folder, true); } catch (IOException) { }
+		}
+
+		[Fact]
+		public void Clear_WipesTheStoredValues_ButKeepsTheEnvironment()
+		{
+			var settings = new Portable.Helpers.Settings(new Environment());
+			settings.MemberId = 42;
+			settings.FirstLogin = false;
+			settings.AddOrUpdateValue("filter_3", false);
+
+			settings.Clear();
+
+			Assert.Equal("https://messaging.service.example/api/v2/", settings.CurrentBaseUrl);
+			Assert.Equal("https://sts.service.example/core", settings.CurrentIdentityServerUrl);
+			Assert.Equal("Endpoint=sb://hub.test/", settings.CurrentAzureHubUrl);
+			Assert.Equal("Prod", settings.CurrentEnvironment);
+			Assert.Equal(-1, settings.MemberId);
+			Assert.True(settings.FirstLogin);
+			Assert.True(settings.GetValueOrDefault("filter_3", true));
+		}
+
+		[Fact]
+		public void SavedToken_IsAnnounced_AndReadBackByANewInstance()
+		{
+			var settings = new Portable.Helpers.Settings(new Environment());
+			var changed = new List<string>();
+			settings.PropertyChanged += (s, e) => changed.Add(e.PropertyName);
+
+			settings.SaveToken(new IdentityToken { AccessToken = "access", RefreshToken = "refresh", GoodUntil = 1700000000 });
+
+			Assert.Contains(nameof(ISettingsViewModel.CurrentToken), changed);
+			var token = new Portable.Helpers.Settings(new Environment()).CurrentToken;
+			Assert.Equal("access", token.AccessToken);
+			Assert.Equal("refresh", token.RefreshToken);
+			Assert.Equal(1700000000, token.GoodUntil);
+		}
+
+		[Fact]
+		public void ClearUser_ForgetsTheMember_ButKeepsTheDevice()
+		{
+			var settings = new Portable.Helpers.Settings(new Environment());
+			var deviceId = Guid.NewGuid();
+			settings.DeviceId = deviceId;
+			settings.MemberId = 42;
+			settings.CountryCode = "ca";
+			settings.SaveToken(new IdentityToken { RefreshToken = "refresh" });
+
+			settings.ClearUser();
+
+			var reloaded = new Portable.Helpers.Settings(new Environment());
+			Assert.Equal(-1, reloaded.MemberId);
+			Assert.Equal(string.Empty, reloaded.CountryCode);
+			Assert.Null(reloaded.CurrentToken);
+			Assert.Equal(deviceId, reloaded.DeviceId);
+		}
+	}
+}
