@@ -107,9 +107,9 @@ namespace Android.App
 			Importance = importance;
 		}
 
-		public string Id { get; }
-		public string Name { get; }
-		public NotificationImportance Importance { get; }
+		internal string Id { get; }
+		internal string Name { get; }
+		internal NotificationImportance Importance { get; }
 		public string Description { get; set; }
 	}
 

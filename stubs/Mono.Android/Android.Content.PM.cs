@@ -32,7 +32,6 @@ namespace Android.Content.PM
 
 	public class PackageInfo : Java.Lang.Object
 	{
-		public string PackageName { get; internal set; }
 		public string VersionName { get; internal set; }
 		public long LongVersionCode { get; internal set; }
 	}
@@ -46,7 +45,6 @@ namespace Android.Content.PM
 				throw new NameNotFoundException(packageName);
 			return new PackageInfo
 			{
-				PackageName = DeviceHost.PackageName,
 				VersionName = DeviceHost.VersionName,
 				LongVersionCode = long.Parse(DeviceHost.VersionCode)
 			};

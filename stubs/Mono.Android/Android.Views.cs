@@ -45,7 +45,7 @@ namespace Android.Graphics
 {
 	public sealed class Rect : Java.Lang.Object
 	{
-		public int Left, Top, Right, Bottom;
+		readonly int Left, Top, Right, Bottom;
 
 		public Rect(int left, int top, int right, int bottom)
 		{

@@ -3,22 +3,18 @@ namespace Java.IO
 {
 	public class File : Java.Lang.Object
 	{
+		readonly string m_Path;
+
 		public File(string path)
 		{
-			Path = path;
+			m_Path = path;
 		}
 
-		public string Path { get; }
-
-		public string AbsolutePath => System.IO.Path.GetFullPath(Path);
+		public string AbsolutePath => System.IO.Path.GetFullPath(m_Path);
 	}
 
 	public class IOException : Java.Lang.Exception
 	{
-		public IOException()
-		{
-		}
-
 		public IOException(string message) : base(message)
 		{
 		}

@@ -32,11 +32,8 @@ namespace Java.Interop
 	{
 		public JniPeerMembers(string jniPeerTypeName, Type managedPeerType)
 		{
-			JniPeerTypeName = jniPeerTypeName;
 			StaticFields = new JniStaticFields(managedPeerType);
 		}
-
-		public string JniPeerTypeName { get; }
 
 		public JniStaticFields StaticFields { get; }
 

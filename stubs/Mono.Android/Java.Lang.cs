@@ -22,10 +22,6 @@ namespace Java.Lang
 
 	public class Throwable : System.Exception
 	{
-		public Throwable()
-		{
-		}
-
 		public Throwable(string message) : base(message)
 		{
 		}
@@ -39,10 +35,6 @@ namespace Java.Lang
 
 	public class Exception : Throwable
 	{
-		public Exception()
-		{
-		}
-
 		public Exception(string message) : base(message)
 		{
 		}

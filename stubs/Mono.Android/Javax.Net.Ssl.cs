@@ -39,13 +39,13 @@ namespace Java.Security.Cert
 {
 	public class X509Certificate : Java.Lang.Object
 	{
-		public X509Certificate(X509Certificate2 certificate)
+		internal X509Certificate(X509Certificate2 certificate)
 		{
 			Certificate = certificate;
 		}
 
 		/// <summary>The certificate itself (stand-in link to .NET).</summary>
-		public X509Certificate2 Certificate { get; }
+		internal X509Certificate2 Certificate { get; }
 	}
 
 	public class CertificateException : GeneralSecurityException

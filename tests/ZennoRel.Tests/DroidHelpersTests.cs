@@ -21,23 +21,34 @@ namespace ZennoRel.Tests
 		[Fact]
 		public async Task NativeClientHandler_SendsTheRequestToTheMappedHost_AndReturnsTheResponse()
 		{
-			var port = FreePort();
-			using (var listener = new HttpListener())
+			var listener = new TcpListener(IPAddress.Loopback, 0);
+			listener.Start();
+			try
 			{
-				listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
-				listener.Start();
-				DeviceHost.Hosts["api.droid-test.example"] = "http://127.0.0.1:" + port;
+				DeviceHost.Hosts["api.droid-test.example"] = "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port;
+				// A one-request HTTP/1.1 server that answers with what it was sent.
 				var served = Task.Run(async () =>
 				{
-					var context = await listener.GetContextAsync();
-					var body = new StreamReader(context.Request.InputStream).ReadToEnd();
-					var answer = Encoding.UTF8.GetBytes(context.Request.HttpMethod + " " + context.Request.Url.PathAndQuery + " "
-						+ context.Request.Headers["Authorization"] + " " + context.Request.ContentType + " " + body);
-					context.Response.StatusCode = 201;
-					context.Response.ContentType = "text/plain";
-					context.Response.Headers["X-Answer"] = "yes";
-					context.Response.OutputStream.Write(answer, 0, answer.Length);
-					context.Response.Close();
+					using (var connection = await listener.AcceptTcpClientAsync())
+					using (var stream = connection.GetStream())
+					{
+						var received = new StringBuilder();
+						var buffer = new byte[4096];
+						int length = -1;
+						while (length < 0 || received.Length < received.ToString().IndexOf("\r\n\r\n") + 4 + length)
+						{
+							received.Append(Encoding.ASCII.GetString(buffer, 0, await stream.ReadAsync(buffer, 0, buffer.Length)));
+							var text = received.ToString();
+							if (length < 0 && text.Contains("\r\n\r\n"))
+								length = int.Parse(text.Split("\r\n").First(l => l.StartsWith("Content-Length:", StringComparison.OrdinalIgnoreCase)).Substring(15));
+						}
+						var lines = received.ToString().Split("\r\n");
+						var answer = string.Join(" | ", lines[0], lines.First(l => l.StartsWith("Host:")), lines.First(l => l.StartsWith("Authorization:")),
+							lines.First(l => l.StartsWith("Content-Type:")), lines.Last());
+						var head = "HTTP/1.1 201 Created\r\nContent-Type: text/plain\r\nX-Answer: yes\r\nContent-Length: " + answer.Length + "\r\nConnection: close\r\n\r\n";
+						var bytes = Encoding.ASCII.GetBytes(head + answer);
+						await stream.WriteAsync(bytes, 0, bytes.Length);
+					}
 				});
 
 				using (var client = new HttpClient(new AndroidNativeClientHandler()))
@@ -48,15 +59,20 @@ namespace ZennoRel.Tests
 					};
 					request.Headers.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", "abc");
 
-					var response = await client.SendAsync(request);
-					await served;
+					var response = await client.SendAsync(request).WaitAsync(TimeSpan.FromSeconds(30));
+					await served.WaitAsync(TimeSpan.FromSeconds(30));
 
 					Assert.Equal(HttpStatusCode.Created, response.StatusCode);
 					Assert.Equal("yes", response.Headers.GetValues("X-Answer").Single());
 					Assert.Equal("text/plain", response.Content.Headers.ContentType.MediaType);
-					Assert.Equal("POST /api/v2/Member/Register?x=1 Bearer abc application/json; charset=utf-8 {\"id\":7}",
-						await response.Content.ReadAsStringAsync());
+					Assert.Equal("POST /api/v2/Member/Register?x=1 HTTP/1.1 | Host: api.droid-test.example | Authorization: Bearer abc"
+						+ " | Content-Type: application/json; charset=utf-8 | {\"id\":7}", await response.Content.ReadAsStringAsync());
 				}
+			}
+			finally
+			{
+				listener.Stop();
+				DeviceHost.Hosts.Remove("api.droid-test.example");
 			}
 		}
 
@@ -103,15 +119,6 @@ namespace ZennoRel.Tests
 			{
 				File.Delete(path);
 			}
-		}
-
-		static int FreePort()
-		{
-			var socket = new TcpListener(IPAddress.Loopback, 0);
-			socket.Start();
-			var port = ((IPEndPoint)socket.LocalEndpoint).Port;
-			socket.Stop();
-			return port;
 		}
 	}
 }
