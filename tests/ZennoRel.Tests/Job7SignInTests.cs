@@ -1,0 +1,147 @@
+using System;
+using System.Linq;
+using System.Net.Http;
+using System.Text.Json;
+using System.Threading.Tasks;
+using Xunit;
+using ZennoRel.Localization;
+
+namespace ZennoRel.Tests
+{
+	/// <summary>
+	/// Issue 7 on the device against the server: first start and sign-in messages, sign-in with
+	/// registration and terms, restart with a saved token, login trouble, storage denied.
+	/// </summary>
+	[Collection("Jobs")]
+	public class Job7SignInTests
+	{
+		readonly JobFixture m_Jobs;
+
+		public Job7SignInTests(JobFixture jobs)
+		{
+			m_Jobs = jobs;
+		}
+
+		static string SignIn(DeviceDriver phone, string userName, string password)
+		{
+			phone.Run("type UserNameEntry " + userName);
+			phone.Run("type PasswordEntry " + password);
+			phone.Run("tap SignInButton");
+			return phone.Run("screen");
+		}
+
+		static void AssertLogin(string screen, string message)
+		{
+			Assert.StartsWith("page LoginPage", screen);
+			Assert.Contains($"label [ErrorMessage] \"{message}\"", screen);
+		}
+
+		[Fact]
+		public void Job1_FirstStart_ShowsLoginWithVersion_AndEachSignInFailureItsMessage()
+		{
+			using var phone = m_Jobs.Phone(null, "--version-name", "3.1.4", "--version-code", "31");
+
+			var screen = phone.Run("screen");
+			Assert.StartsWith("page LoginPage", screen);
+			Assert.Contains("label [VersionLabel] \"Version 3.1.4\"", screen);
+			Assert.Contains("label [BuildNumberLabel] \"Build 31\"", screen);
+
+			phone.Run("tap SignInButton");
+			AssertLogin(phone.Run("screen"), Strings.username_and_password);
+			phone.Run("type PasswordEntry x");
+			phone.Run("tap SignInButton");
+			AssertLogin(phone.Run("screen"), Strings.enter_username);
+			AssertLogin(SignIn(phone, "ann.lee", "wrong-pass"), Strings.invalid_login);
+			AssertLogin(SignIn(phone, "eve.novak", "eve-pass"), Strings.unauthorized);
+		}
+
+		[Fact]
+		public async Task Job2_SignIn_RegistersTheDevice_AndTermsLinksSignOutAndAcceptWork()
+		{
+			m_Jobs.Server.Reset();
+			try
+			{
+				using var phone = m_Jobs.Phone(null, "--version-name", "3.1.4");
+
+				Assert.StartsWith("page NavigationPage > TermsAndConditionsPage", SignIn(phone, "chloe.martin", "chloe-pass"));
+				using (var http = new HttpClient())
+				using (var registrations = JsonDocument.Parse(await http.GetStringAsync(m_Jobs.Server.Address + "/admin/registrations")))
+				{
+					var registration = registrations.RootElement.GetProperty("1003").EnumerateArray().Single();
+					Assert.NotEqual(Guid.Empty, registration.GetProperty("DeviceId").GetGuid());
+					Assert.Equal("Android", registration.GetProperty("OS").GetString());
+					Assert.False(string.IsNullOrEmpty(registration.GetProperty("ModelName").GetString()));
+					Assert.Equal("3.1.4", registration.GetProperty("AppVersion").GetString());
+				}
+
+				Assert.Contains("open https://www.vendor.example/en-gb/terms-of-use", phone.Run("tap TermsOfUse"));
+				Assert.Contains("open https://www.vendor.example/en-gb/privacy-policy", phone.Run("tap PrivacyPolicy"));
+				phone.Run("tap SignOut");
+				phone.Run("tap OK");
+				Assert.StartsWith("page LoginPage", phone.Run("screen"));
+
+				SignIn(phone, "chloe.martin", "chloe-pass");
+				phone.Run("tap AcceptTerms");
+				Assert.StartsWith("page ZennoRelNavigationPage > MainTabsPage", phone.Run("screen"));
+			}
+			finally
+			{
+				m_Jobs.Server.Reset();
+			}
+		}
+
+		[Fact]
+		public void Job3_Restart_UsesTheSavedToken_RefreshesInsideTheMargin_AndAnUnknownRefreshTokenExpiresTheSession()
+		{
+			var annFolder = m_Jobs.NewDataFolder();
+			var benFolder = m_Jobs.NewDataFolder();
+			m_Jobs.EditData("\"tokenLifetimeSeconds\": 3600", "\"tokenLifetimeSeconds\": 600");
+			try
+			{
+				using (var phone = m_Jobs.Phone(annFolder))
+					Assert.StartsWith("page ZennoRelNavigationPage > MainTabsPage", SignIn(phone, "ann.lee", "ann-pass"));
+				using (var phone = m_Jobs.Phone(benFolder))
+					Assert.StartsWith("page ZennoRelNavigationPage > MainTabsPage", SignIn(phone, "ben.ortiz", "ben-pass"));
+			}
+			finally
+			{
+				m_Jobs.EditData("\"tokenLifetimeSeconds\": 600", "\"tokenLifetimeSeconds\": 3600");
+			}
+
+			// Ann's token is inside the 15-minute margin: the refresh grant renews it for an hour.
+			using (var phone = m_Jobs.Phone(annFolder))
+				Assert.StartsWith("page ZennoRelNavigationPage > MainTabsPage", phone.Run("screen"));
+
+			m_Jobs.Server.ForgetRefreshTokens();
+			// Ann's renewed token is active, so no refresh is asked; Ben's refresh token is unknown now.
+			using (var phone = m_Jobs.Phone(annFolder))
+				Assert.StartsWith("page ZennoRelNavigationPage > MainTabsPage", phone.Run("screen"));
+			using (var phone = m_Jobs.Phone(benFolder))
+				AssertLogin(phone.Run("screen"), Strings.session_expired);
+		}
+
+		[Fact]
+		public void Job4_LoginTrouble_OpensEachHelpUrl_AndReturnsToLogin()
+		{
+			using var phone = m_Jobs.Phone();
+
+			phone.Run("tap ForgotPassword");
+			Assert.StartsWith("page (modal) ZennoRelNavigationPage > LoginTroublePage", phone.Run("screen"));
+			Assert.Contains("open https://backoffice.vendor.example/ForgotPassword", phone.Run("tap ForgotPassword"));
+			Assert.Contains("open https://backoffice.vendor.example/ForgotUsername", phone.Run("tap ForgotName"));
+			Assert.Contains("open https://www.vendor.example/en-us/contact-us", phone.Run("tap ContactCustomerCare"));
+			phone.Run("tap RerturnToLogin");
+			Assert.StartsWith("page LoginPage", phone.Run("screen"));
+		}
+
+		[Fact]
+		public void Job5_StorageDenied_SignInEndsOnTheErrorPage()
+		{
+			using var phone = m_Jobs.Phone(null, "--deny", "Storage");
+
+			var screen = SignIn(phone, "ann.lee", "ann-pass");
+			Assert.StartsWith("page ErrorPage", screen);
+			Assert.Contains($"label \"{Strings.permissions_denied_error}\"", screen);
+		}
+	}
+}
