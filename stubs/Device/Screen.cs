@@ -204,6 +204,13 @@ namespace ZennoRel.Device
 					return;
 			}
 
+			// A ring or bar filled to a share (0 to 1), as its renderer draws it.
+			var share = Property(element, "IndicatorPercentage");
+			if (element is View && share != null && share.PropertyType == typeof(float))
+			{
+				Add(items, indent + "ring" + IdPart(id) + " " + Math.Round((float)share.GetValue(element) * 100) + "%", element, null);
+				return;
+			}
 			var source = Property(element, "Source");
 			if (element is View && source != null && !(element is Layout))
 			{

@@ -33,8 +33,18 @@ namespace ZennoRel.Portable.ViewModels
         private string m_SecondTeamBuilderImageSource;
         private string m_TextMemberIconImageSource;
         private string m_ThirdTeamBuilderImageSource;
+        private string m_DoublePibBonusDisplay;
+        private string m_EnrollingSponsorDisplay;
+        private string m_JoinDateDisplay;
+        private string m_RankImagePath;
+        private string m_RecognitionName;
+        private string m_RecognitionRank;
+        private string m_TotalCyclesDisplay;
+        private string m_LastUpdatedDate;
 
         private bool m_MemberIsOptOut;
+        private long m_MemberId;
+        private Color m_MemberIdColor;
         private CycleDisplayViewModel m_LeftCycleModel;
         private CycleDisplayViewModel m_RightCycleModel;
 
@@ -84,7 +94,7 @@ namespace ZennoRel.Portable.ViewModels
 
         public string CycleStatusSectionHeader => Strings.cycle_status;
 
-        public string DoublePibBonusDisplay { get; set; }
+        public string DoublePibBonusDisplay { get => m_DoublePibBonusDisplay; set => SetProperty(ref m_DoublePibBonusDisplay, value); }
 
         public string DoublePibSectionHeader => Strings.double_pib;
 
@@ -96,7 +106,7 @@ namespace ZennoRel.Portable.ViewModels
             set => SetProperty(ref m_EmailMemberIconImageSource, value);
         }
 
-        public string EnrollingSponsorDisplay { get; set; }
+        public string EnrollingSponsorDisplay { get => m_EnrollingSponsorDisplay; set => SetProperty(ref m_EnrollingSponsorDisplay, value); }
 
         public string FirstTeamBuilderDisplay => Strings.first;
 
@@ -122,7 +132,7 @@ namespace ZennoRel.Portable.ViewModels
 
         public bool IsShadowing { get; set; }
 
-        public string JoinDateDisplay { get; set; }
+        public string JoinDateDisplay { get => m_JoinDateDisplay; set => SetProperty(ref m_JoinDateDisplay, value); }
 
         /// <summary>
         /// Created on first access and kept for the life of this view model.
@@ -135,9 +145,9 @@ namespace ZennoRel.Portable.ViewModels
         /// </summary>
         public string LeftLegDisplay => Strings.left.ToUpperInvariant().Substring(0, 1);
 
-        public long MemberId { get; set; }
+        public long MemberId { get => m_MemberId; set => SetProperty(ref m_MemberId, value); }
 
-        public Color MemberIdColor { get; set; }
+        public Color MemberIdColor { get => m_MemberIdColor; set => SetProperty(ref m_MemberIdColor, value); }
 
         public string MemberImagePath
         {
@@ -151,11 +161,11 @@ namespace ZennoRel.Portable.ViewModels
 
         public string PrimaryPhone { get; set; }
 
-        public string RankImagePath { get; set; }
+        public string RankImagePath { get => m_RankImagePath; set => SetProperty(ref m_RankImagePath, value); }
 
-        public string RecognitionName { get; set; }
+        public string RecognitionName { get => m_RecognitionName; set => SetProperty(ref m_RecognitionName, value); }
 
-        public string RecognitionRank { get; set; }
+        public string RecognitionRank { get => m_RecognitionRank; set => SetProperty(ref m_RecognitionRank, value); }
 
         public CycleDisplayViewModel RightCycleModel => m_RightCycleModel ?? (m_RightCycleModel = new CycleDisplayViewModel());
 
@@ -201,9 +211,9 @@ namespace ZennoRel.Portable.ViewModels
             set => SetProperty(ref m_ThirdTeamBuilderImageSource, value);
         }
 
-        public string TotalCyclesDisplay { get; set; }
+        public string TotalCyclesDisplay { get => m_TotalCyclesDisplay; set => SetProperty(ref m_TotalCyclesDisplay, value); }
 
-        public string LastUpdatedDate { get; set; }
+        public string LastUpdatedDate { get => m_LastUpdatedDate; set => SetProperty(ref m_LastUpdatedDate, value); }
 
         public override void Teardown()
         {

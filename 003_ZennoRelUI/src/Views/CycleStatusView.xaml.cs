@@ -23,8 +23,6 @@ namespace ZennoRel.UI.Views
             // from its leg's model and then cached.
             m_LeftCircleLayout.Children.Add(LeftProgressView);
             m_RightCircleLayout.Children.Add(RightProgressView);
-
-            m_LastUpdatedDate.Text = DisplayModel.LastUpdatedDate;
         }
 
         public MemberDisplayViewModel DisplayModel { get; }

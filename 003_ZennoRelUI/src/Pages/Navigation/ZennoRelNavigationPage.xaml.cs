@@ -10,10 +10,17 @@ namespace ZennoRel.UI.Pages.Navigation
         public ZennoRelNavigationPage(Page root) : base(root)
         {
             InitializeComponent();
+        }
 
-            // The pages the tabs open (settings, about, filters, a downline profile) are pushed
-            // on this stack, through App.Navigation.
-            if (root is MainTabsPage)
+        /// <summary>
+        /// The pages the tabs open (settings, about, filters, a downline profile) are pushed on
+        /// this stack, through App.Navigation, once it is the app's main page: a stack built and
+        /// then dropped (the app keeps a main tabs page already shown) must not take it over.
+        /// </summary>
+        protected override void OnParentSet()
+        {
+            base.OnParentSet();
+            if (Parent is Application && RootPage is MainTabsPage)
             {
                 BellatroApp.Navigation = Navigation;
             }
