@@ -1,9 +1,11 @@
 // Stand-in for Xamarin.Azure.NotificationHubs.Android (WindowsAzure.Messaging.NotificationHub): a plain
 // stand-in of the push service. Registrations are kept in memory per hub (path + endpoint), each with
-// the device's push handle and its tags, under a new registration id; nothing is sent anywhere.
+// the device's push handle and its tags, under a new registration id; nothing is sent anywhere. What the
+// service receives is printed as a line by the device ("notification hub: …").
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Android.App;
 using Android.Content;
 
 namespace WindowsAzure.Messaging
@@ -55,6 +57,7 @@ namespace WindowsAzure.Messaging
 				registrations.RemoveAll(r => r.PNSHandle == pnsHandle);
 				var registration = new Registration(Guid.NewGuid().ToString("N"), pnsHandle, (tags ?? new string[0]).Distinct().ToArray());
 				registrations.Add(registration);
+				DeviceHost.Print("notification hub: registered " + pnsHandle + " tags " + string.Join(",", registration.Tags) + " as " + registration.RegistrationId);
 				return registration;
 			}
 		}
@@ -65,8 +68,8 @@ namespace WindowsAzure.Messaging
 			if (string.IsNullOrWhiteSpace(pnsHandle)) throw new ArgumentException("pnsHandle");
 			lock (s_Hubs)
 			{
-				if (s_Hubs.TryGetValue(m_HubKey, out var registrations))
-					registrations.RemoveAll(r => r.PNSHandle == pnsHandle);
+				var removed = s_Hubs.TryGetValue(m_HubKey, out var registrations) ? registrations.RemoveAll(r => r.PNSHandle == pnsHandle) : 0;
+				DeviceHost.Print("notification hub: unregistered " + pnsHandle + " (" + removed + " registrations)");
 			}
 		}
 	}

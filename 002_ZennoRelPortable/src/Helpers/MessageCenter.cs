@@ -47,6 +47,11 @@ namespace ZennoRel.Portable.Helpers
 		/// </summary>
 		public void Subscribe()
 		{
+			// These three outlive Unsubscribe, so the handlers of an earlier Subscribe are dropped
+			// first: after sleep and resume each message still runs once.
+			MessagingService.Current.Unsubscribe("auth_succeeded");
+			MessagingService.Current.Unsubscribe("token_refreshed_successfully");
+			MessagingService.Current.Unsubscribe("landed_on_tabs");
 			MessagingService.Current.Subscribe("teardown_data", Teardown);
 			MessagingService.Current.Subscribe("start_verification", s => m_Version.LoadVersionData.Execute(null));
 			MessagingService.Current.Subscribe("verfiy_that_token_is_still_active", s => m_Login.RefreshToken.Execute(null));
