@@ -130,6 +130,10 @@ namespace ZennoRel.Device
 					+ (top.IsBusy ? " (busy)" : ""),
 				Element = top,
 			});
+			// The navigation bar shows the title view of the page a navigation page has on show, in place of its title.
+			foreach (var page in pages.Where(p => p.Parent is NavigationPage))
+				if (NavigationPage.GetTitleView(page) is View titleView)
+					Walk(titleView, items, "title ");
 			foreach (var tabs in pages.OfType<MultiPage<Page>>())
 				foreach (var tab in tabs.Children)
 					items.Add(new Item
@@ -243,7 +247,8 @@ namespace ZennoRel.Device
 					Element = cell,
 					Text = texts,
 					Row = cell,
-					Tap = list.IsEnabled && cell.IsEnabled ? () => list.NotifyRowTapped(index, cell) : (Action)(() => Console.WriteLine("disabled: row " + (index + 1))),
+					// A row filled by a view that takes taps (a tap gesture) gets the tap there, as on a phone.
+					Tap = list.IsEnabled && cell.IsEnabled ? (RowFiller(view) is View filler ? TapOn(filler) : () => list.NotifyRowTapped(index, cell)) : (Action)(() => Console.WriteLine("disabled: row " + (index + 1))),
 				});
 				if (view != null)
 					Walk(view, items, indent + "    ");
@@ -254,6 +259,17 @@ namespace ZennoRel.Device
 			}
 			if (list.FooterElement != null)
 				Walk(list.FooterElement, items, indent);
+		}
+
+		/// <summary>The view that takes taps and fills the row: the row's view or its only visible child, and so on down.</summary>
+		static View RowFiller(View view)
+		{
+			while (view != null && !HasTap(view))
+			{
+				var shown = ((IElementController)view).LogicalChildren.OfType<View>().Where(v => v.IsVisible).ToList();
+				view = view is Layout && shown.Count == 1 ? shown[0] : null;
+			}
+			return view;
 		}
 
 		static string LabelText(Label label) =>

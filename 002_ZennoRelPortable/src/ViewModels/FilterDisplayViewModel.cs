@@ -7,6 +7,7 @@ namespace ZennoRel.Portable.ViewModels
     public class FilterDisplayViewModel : BaseViewModel
     {
         private bool m_DisplayCategoryInList;
+        private string m_SubcategoryBlurb;
 
         public int CategoryId { get; set; }
 
@@ -15,8 +16,8 @@ namespace ZennoRel.Portable.ViewModels
         public string CategoryName { get; set; }
 
         /// <summary>
-        /// This is the only property here that raises change notification. The others are not
-        /// observed by bindings after they are first read.
+        /// This and SubcategoryBlurb raise change notification. The others are not observed by
+        /// bindings after they are first read.
         /// </summary>
         public bool DisplayCategoryInList
         {
@@ -34,7 +35,15 @@ namespace ZennoRel.Portable.ViewModels
 
         public int? ParentCategoryId { get; set; }
 
-        public string SubcategoryBlurb { get; set; }
+        public string SubcategoryBlurb
+        {
+            get => m_SubcategoryBlurb;
+            set
+            {
+                m_SubcategoryBlurb = value;
+                OnPropertyChanged(nameof(SubcategoryBlurb));
+            }
+        }
 
     }
 }

@@ -424,6 +424,11 @@ namespace ZennoRel.Portable.ViewModels
 			// IsSelectedSubcategory read the same key with a default of true, so a category is
 			// shown until it is first turned off.
 			Settings.AddOrUpdateValue("filter_" + filter.CategoryId, newDisplayCategoryInList);
+
+			// The parent's count of selected subcategories and the subtitle follow the choice at once.
+			foreach (var parent in m_AllFilters.Where(f => f.IsParent && f.CategoryId == filter.ParentCategoryId))
+				parent.SubcategoryBlurb = string.Format(Strings.subcategories_selected, m_AllFilters.Count(f => f.HasParent && f.ParentCategoryId == parent.CategoryId && f.DisplayCategoryInList));
+			UpdateSubtitle();
 		}
 
 		IEnumerable<FilterDisplayViewModel> GetFilters(List<FidoCategory> categories)

@@ -40,12 +40,13 @@ namespace ZennoRel.UI.Pages.MainTabs
         }
 
         /// <summary>
-        /// The navigation bar above the tabs shows the title of the tab on show, and follows it
-        /// when the tab's view model changes it.
+        /// The navigation bar above the tabs shows the title (or the title view) of the tab on
+        /// show, and follows it when the tab's view model changes it.
         /// </summary>
         private void FollowCurrentPageTitle()
         {
             SetBinding(TitleProperty, new Binding(nameof(Title), source: CurrentPage));
+            NavigationPage.SetTitleView(this, CurrentPage == null ? null : NavigationPage.GetTitleView(CurrentPage));
         }
     }
 }
