@@ -449,9 +449,11 @@ namespace ZennoRel.Portable.ViewModels
       {
         MessagingUtils.SendAlertWithAction(Strings.singout_complete, Strings.you_have_been_signed_out, () =>
         {
-          Settings.Clear();
           Teardown();
+          // The data teardown unregisters the device with the server, which needs the token that
+          // clearing the settings drops.
           Current.SendMessage("teardown_data");
+          Settings.Clear();
           Current.SendMessage("unregister_push_notifications");
           Current.SendMessage("navigate_login");
         });
