@@ -280,8 +280,9 @@ namespace ZennoRel.Server
 
 		IResult GetVersion(HttpContext c)
 		{
-			if (!Authorize(c, out var d, out _))
-				return Results.Unauthorized();
+			// Open to all: the app checks its version before it refreshes an expired token (or after
+			// an upgrade has cleared it).
+			var d = m_Data.Get();
 			if (!Enum.TryParse<OsType>(c.Request.Query["os"], true, out var os))
 				return Results.BadRequest();
 

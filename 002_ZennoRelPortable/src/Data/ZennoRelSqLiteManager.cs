@@ -146,7 +146,11 @@ namespace ZennoRel.Portable.Data
 
         public async Task<bool> DropDatabaseAsync()
         {
-            return await m_FileHelper.DeleteFileAsync(FileName);
+            var deleted = await m_FileHelper.DeleteFileAsync(FileName);
+            // The open connection would go on using the deleted file; closed after the delete, the
+            // next call opens a new one on a new file.
+            await m_Connection.CloseAsync();
+            return deleted;
         }
 
         public async Task<T> GetItemAsync<T>(int id) where T : BaseDataObject, new()
