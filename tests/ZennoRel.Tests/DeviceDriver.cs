@@ -64,6 +64,15 @@ namespace ZennoRel.Tests
             return ReadToPrompt();
         }
 
+        /// <summary>Signs in on the login page; returns the screen that follows.</summary>
+        public string SignIn(string userName, string password)
+        {
+            Run("type UserNameEntry " + userName);
+            Run("type PasswordEntry " + password);
+            Run("tap SignInButton");
+            return Run("screen");
+        }
+
         string ReadToPrompt()
         {
             var output = new StringBuilder();

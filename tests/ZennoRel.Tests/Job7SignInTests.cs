@@ -22,14 +22,6 @@ namespace ZennoRel.Tests
 			m_Jobs = jobs;
 		}
 
-		static string SignIn(DeviceDriver phone, string userName, string password)
-		{
-			phone.Run("type UserNameEntry " + userName);
-			phone.Run("type PasswordEntry " + password);
-			phone.Run("tap SignInButton");
-			return phone.Run("screen");
-		}
-
 		static void AssertLogin(string screen, string message)
 		{
 			Assert.StartsWith("page LoginPage", screen);
@@ -51,8 +43,8 @@ namespace ZennoRel.Tests
 			phone.Run("type PasswordEntry x");
 			phone.Run("tap SignInButton");
 			AssertLogin(phone.Run("screen"), Strings.enter_username);
-			AssertLogin(SignIn(phone, "ann.lee", "wrong-pass"), Strings.invalid_login);
-			AssertLogin(SignIn(phone, "eve.novak", "eve-pass"), Strings.unauthorized);
+			AssertLogin(phone.SignIn("ann.lee", "wrong-pass"), Strings.invalid_login);
+			AssertLogin(phone.SignIn("eve.novak", "eve-pass"), Strings.unauthorized);
 		}
 
 		[Fact]
@@ -63,7 +55,7 @@ namespace ZennoRel.Tests
 			{
 				using var phone = m_Jobs.Phone(null, "--version-name", "3.1.4");
 
-				Assert.StartsWith("page NavigationPage > TermsAndConditionsPage", SignIn(phone, "chloe.martin", "chloe-pass"));
+				Assert.StartsWith("page NavigationPage > TermsAndConditionsPage", phone.SignIn("chloe.martin", "chloe-pass"));
 				using (var http = new HttpClient())
 				using (var registrations = JsonDocument.Parse(await http.GetStringAsync(m_Jobs.Server.Address + "/admin/registrations")))
 				{
@@ -80,7 +72,7 @@ namespace ZennoRel.Tests
 				phone.Run("tap OK");
 				Assert.StartsWith("page LoginPage", phone.Run("screen"));
 
-				SignIn(phone, "chloe.martin", "chloe-pass");
+				phone.SignIn("chloe.martin", "chloe-pass");
 				phone.Run("tap AcceptTerms");
 				Assert.StartsWith("page ZennoRelNavigationPage > MainTabsPage", phone.Run("screen"));
 			}
@@ -99,9 +91,9 @@ namespace ZennoRel.Tests
 			try
 			{
 				using (var phone = m_Jobs.Phone(annFolder))
-					Assert.StartsWith("page ZennoRelNavigationPage > MainTabsPage", SignIn(phone, "ann.lee", "ann-pass"));
+					Assert.StartsWith("page ZennoRelNavigationPage > MainTabsPage", phone.SignIn("ann.lee", "ann-pass"));
 				using (var phone = m_Jobs.Phone(benFolder))
-					Assert.StartsWith("page ZennoRelNavigationPage > MainTabsPage", SignIn(phone, "ben.ortiz", "ben-pass"));
+					Assert.StartsWith("page ZennoRelNavigationPage > MainTabsPage", phone.SignIn("ben.ortiz", "ben-pass"));
 			}
 			finally
 			{
@@ -139,7 +131,7 @@ namespace ZennoRel.Tests
 		{
 			using var phone = m_Jobs.Phone(null, "--deny", "Storage");
 
-			var screen = SignIn(phone, "ann.lee", "ann-pass");
+			var screen = phone.SignIn("ann.lee", "ann-pass");
 			Assert.StartsWith("page ErrorPage", screen);
 			Assert.Contains($"label \"{Strings.permissions_denied_error}\"", screen);
 		}

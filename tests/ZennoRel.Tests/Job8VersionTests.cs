@@ -36,7 +36,7 @@ namespace ZennoRel.Tests
 				m_Fixture.EditData("\"Android\", \"versionNumber\": \"1.0.0\", \"isBreaking\": false", "\"Android\", \"versionNumber\": \"1.0.0\", \"isBreaking\": true");
 				var folder = m_Fixture.NewDataFolder();
 				using (var phone = m_Fixture.Phone(folder))
-					SignIn(phone);
+					phone.SignIn("ann.lee", "ann-pass");
 				m_Fixture.EditData("\"signingKey\": \"", "\"signingKey\": \"new-");
 
 				using (var phone = m_Fixture.Phone(folder))
@@ -61,7 +61,7 @@ namespace ZennoRel.Tests
 				m_Fixture.EditData(Android110, Android110.Replace("false", "true"));
 				using var phone = m_Fixture.Phone();
 
-				var screen = SignIn(phone);
+				var screen = phone.SignIn("ann.lee", "ann-pass");
 				Assert.Contains("page UpgradePage", screen);
 				Assert.Contains("[v1.0.0]", screen);
 				Assert.Contains("open https://play.google.com/store/apps/details?id=com.zennorel.app", phone.Run("tap UpdateApp"));
@@ -71,7 +71,7 @@ namespace ZennoRel.Tests
 				Assert.Contains("page LoginPage", phone.Run("screen"));
 
 				m_Fixture.EditData("\"isBreaking\": true, \"url\": \"https://play.google.com/store/apps/details?id=com.zennorel.app\"", "\"isBreaking\": true, \"url\": \"\"");
-				Assert.Contains("page UpgradePage", SignIn(phone));
+				Assert.Contains("page UpgradePage", phone.SignIn("ann.lee", "ann-pass"));
 				phone.Run("tap UpdateApp");
 				Assert.Contains("dialog \"Error\" \"The update page could not be opened.\"", phone.Run("screen"));
 			}
@@ -90,7 +90,7 @@ namespace ZennoRel.Tests
 				m_Fixture.EditData(Android110, "\"versionNumber\": \" 999.99 \", \"isBreaking\": true, \"url\": \"" + RetirementUrl + "\"");
 				using var phone = m_Fixture.Phone();
 
-				var screen = SignIn(phone);
+				var screen = phone.SignIn("ann.lee", "ann-pass");
 				Assert.Contains("page RetirementPage", screen);
 				Assert.Contains("You can find out more at " + RetirementUrl, screen);
 				Assert.Contains("open " + RetirementUrl, phone.Run("tap RetireApp"));
@@ -110,7 +110,7 @@ namespace ZennoRel.Tests
 		{
 			var folder = m_Fixture.NewDataFolder();
 			using (var phone = m_Fixture.Phone(folder))
-				SignIn(phone);
+				phone.SignIn("ann.lee", "ann-pass");
 			string address;
 			using (var probe = ServerApp.Start("http://127.0.0.1:0", m_Fixture.DataFile))
 				address = probe.Address;
@@ -141,7 +141,7 @@ namespace ZennoRel.Tests
 			var folder = m_Fixture.NewDataFolder();
 			var database = Path.Combine(folder, "files", "notifications.db");
 			using (var phone = m_Fixture.Phone(folder))
-				Assert.Contains("MainTabsPage", SignIn(phone));
+				Assert.Contains("MainTabsPage", phone.SignIn("ann.lee", "ann-pass"));
 			Assert.NotEqual(0, Count(database));
 
 			using (var phone = m_Fixture.Phone(folder, "--version-name", "1.1.0"))
@@ -151,14 +151,6 @@ namespace ZennoRel.Tests
 				Assert.Contains("Version 1.1.0", screen);
 			}
 			Assert.Equal(0, Count(database));
-		}
-
-		static string SignIn(DeviceDriver phone)
-		{
-			phone.Run("type UserNameEntry ann.lee");
-			phone.Run("type PasswordEntry ann-pass");
-			phone.Run("tap SignInButton");
-			return phone.Run("screen");
 		}
 
 		/// <summary>The screen once it shows the text (the app's HTTP retries take some seconds).</summary>

@@ -27,14 +27,6 @@ namespace ZennoRel.Tests
 			m_Jobs = jobs;
 		}
 
-		static string SignIn(DeviceDriver phone, string userName, string password)
-		{
-			phone.Run("type UserNameEntry " + userName);
-			phone.Run("type PasswordEntry " + password);
-			phone.Run("tap SignInButton");
-			return phone.Run("screen");
-		}
-
 		static string[] Rows(string screen) =>
 			screen.Split('\n').Select(l => l.TrimEnd('\r')).Where(l => l.StartsWith("  row ")).ToArray();
 
@@ -43,7 +35,7 @@ namespace ZennoRel.Tests
 		{
 			using var phone = m_Jobs.Phone();
 
-			var rows = Rows(SignIn(phone, "ann.lee", "ann-pass"));
+			var rows = Rows(phone.SignIn("ann.lee", "ann-pass"));
 			// 13 of the team's 14 notes are within 31 days (the 760-hour one is not), then the last row.
 			Assert.Equal(14, rows.Length);
 			Assert.Equal("  row 1 \"You earned a Double PIB bonus of US$125.00 & reached level 2. 2h\"", rows[0]);
@@ -81,7 +73,7 @@ namespace ZennoRel.Tests
 			{
 				using var phone = m_Jobs.Phone();
 
-				Assert.Equal(new[] { $"  row 1 \"{Strings.server_error}\"" }, Rows(SignIn(phone, "finn.kelly", "finn-pass")));
+				Assert.Equal(new[] { $"  row 1 \"{Strings.server_error}\"" }, Rows(phone.SignIn("finn.kelly", "finn-pass")));
 
 				// Both of Finn's notes now older than 31 days.
 				m_Jobs.EditData(FinnEvent.Replace("12 }", "1e300 }"), FinnEvent.Replace("12 }", "800 }"));
@@ -102,7 +94,7 @@ namespace ZennoRel.Tests
 			var data = m_Jobs.NewDataFolder();
 			using (var phone = m_Jobs.Phone(data))
 			{
-				Assert.Contains($"title label [SubtitleLabel] \"{Strings.all}\"", SignIn(phone, "ann.lee", "ann-pass"));
+				Assert.Contains($"title label [SubtitleLabel] \"{Strings.all}\"", phone.SignIn("ann.lee", "ann-pass"));
 
 				phone.Run("tap FilterIcon");
 				var rows = Rows(phone.Run("screen"));
@@ -155,7 +147,7 @@ namespace ZennoRel.Tests
 			var data = m_Jobs.NewDataFolder();
 			using (var phone = m_Jobs.Phone(data))
 			{
-				SignIn(phone, "ann.lee", "ann-pass");
+				phone.SignIn("ann.lee", "ann-pass");
 
 				// Newest first: 0 Ann's double PIB, 1 Ben's rank, 2 Ben's volume, ...
 				phone.Run("tap CategoryImage1");
@@ -189,7 +181,7 @@ namespace ZennoRel.Tests
 		public void Job4_DownlineProfile_ShowsTheMemberAndTheirMessages_AndContactsThem()
 		{
 			using var phone = m_Jobs.Phone();
-			SignIn(phone, "ann.lee", "ann-pass");
+			phone.SignIn("ann.lee", "ann-pass");
 
 			phone.Run("tap Ben Ortiz");
 			var screen = phone.Run("screen").Replace("\r", "");
