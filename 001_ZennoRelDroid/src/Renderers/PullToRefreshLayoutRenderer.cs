@@ -1,8 +1,9 @@
 namespace ZennoRel.Droid.Renderers
 {
     /// <summary>
-    /// Init is called from MainActivity so the linker keeps this assembly's renderers. Pull to
-    /// refresh itself is the ListView's own (IsPullToRefreshEnabled), which needs no renderer here.
+    /// Init is called from MainActivity so the linker keeps this assembly's renderers. The UI's
+    /// PullToRefreshLayout refreshes in Forms itself (IsRefreshing runs its RefreshCommand), so it
+    /// needs no native view here.
     /// </summary>
     public static class PullToRefreshLayoutRenderer
     {
