@@ -38,16 +38,16 @@ namespace ZennoRel.Tests
 			phone.Run("tap SignInButton");
 			phone.Run("tap My Profile");
 
-			// Ann Lee in data.json: US, Diamond since April 2012, legs 420/180 BV with 120/420 needed,
+			// Ann Lee in data.json: US, Diamond since April 2012, legs 420/180 BV with 180/120 needed,
 			// 57 cycles, double PIB US$125.00 at level 2, 8 enrollers of which 2 this month.
 			var screen = phone.Run("screen");
 			Assert.StartsWith("page ZennoRelNavigationPage > MainTabsPage \"My Profile\" > ProfilePage", screen);
 			Assert.Contains("image [ProfileImage] https://messaging.service.example/api/v2/Image/GetmemberImage?memberid=1001", screen);
 			Assert.Contains("label [MemberID] \"1001\"\nlabel [RecognitionName] \"Ann Lee\"\nimage [RankImage] a280_rank_blue.png\n"
 				+ "label [RecognitionRank] \"Diamond\"\nlabel [JoinDate] \"Joined April 2012\"", screen);
-			// The lower (right) leg needs 300, the other 600: 480 of 600 and a negative share shown empty.
-			Assert.Contains("label [TotalLabel] \"Total Cycles: 57\"\nlabel [LeftLabel] \"L\"\nring 80%\nlabel \"120\\nmore needed\"\n"
-				+ "ring 0%\nlabel \"420\\nmore needed\"", screen);
+			// The lower (right) leg needs 300, the other 600: 420 of 600 and 180 of 300.
+			Assert.Contains("label [TotalLabel] \"Total Cycles: 57\"\nlabel [LeftLabel] \"L\"\nring 70%\nlabel \"180\\nmore needed\"\n"
+				+ "ring 60%\nlabel \"120\\nmore needed\"", screen);
 			Assert.Contains("image [FirstDoublePibImage] a280_dpib_blue.png\nimage [SecondDoublePibImage] a280_dpib_blue.png", screen);
 			Assert.Contains("label [BonusAmountLabel] \"US$125.00\"", screen);
 			Assert.Contains("label [TeamBuilderHeader] \"Team Builders Club\"\nimage [FirstPie] a280_pie_5_blue", screen);
@@ -66,8 +66,8 @@ namespace ZennoRel.Tests
 			var data = File.ReadAllText(m_Jobs.DataFile);
 			try
 			{
-				m_Jobs.EditData("\"volumeNeededForNextCycleLeft\": 120, \"volumeNeededForNextCycleRight\": 420, \"totalCycles\": 57",
-					"\"volumeNeededForNextCycleLeft\": 300, \"volumeNeededForNextCycleRight\": 120, \"totalCycles\": 61");
+				m_Jobs.EditData("\"volumeNeededForNextCycleLeft\": 180, \"volumeNeededForNextCycleRight\": 120, \"totalCycles\": 57",
+					"\"volumeNeededForNextCycleLeft\": 300, \"volumeNeededForNextCycleRight\": 60, \"totalCycles\": 61");
 				m_Jobs.EditData("\"recognitionRank\": \"Diamond\"", "\"recognitionRank\": \"Blue Diamond\"");
 				m_Jobs.EditData("\"doublePibAmountEarnedCurrentPeriod\": 125.00, \"doublePibLevel\": 2",
 					"\"doublePibAmountEarnedCurrentPeriod\": 140.00, \"doublePibLevel\": 1");
@@ -80,7 +80,7 @@ namespace ZennoRel.Tests
 			}
 			Assert.Contains("label [RecognitionRank] \"Blue Diamond\"", screen);
 			Assert.Contains("label [TotalLabel] \"Total Cycles: 61\"\nlabel [LeftLabel] \"L\"\nring 50%\nlabel \"300\\nmore needed\"\n"
-				+ "ring 60%\nlabel \"120\\nmore needed\"", screen);
+				+ "ring 80%\nlabel \"60\\nmore needed\"", screen);
 			Assert.Contains("image [SecondDoublePibImage] a280_dpib_gray.png", screen);
 			Assert.Contains("label [BonusAmountLabel] \"US$140.00\"", screen);
 			Assert.NotEqual(lastUpdated, LastUpdated(screen));
