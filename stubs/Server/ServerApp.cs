@@ -28,7 +28,7 @@ namespace ZennoRel.Server
 {
 	/// <summary>
 	/// One running server. Start binds it (port 0 picks a free port; Address tells which) and
-	/// Dispose/StopAsync stops it. Each instance keeps its own in-memory state.
+	/// Dispose stops it. Each instance keeps its own in-memory state.
 	/// </summary>
 	public sealed class ServerApp : IDisposable, IAsyncDisposable
 	{
@@ -79,8 +79,6 @@ namespace ZennoRel.Server
 		{
 			return new ServerApp(url, dataFile ?? DefaultDataFile);
 		}
-
-		public Task StopAsync() => m_App.StopAsync();
 
 		public Task WaitForShutdownAsync() => m_App.WaitForShutdownAsync();
 

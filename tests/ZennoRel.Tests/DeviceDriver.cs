@@ -64,13 +64,14 @@ namespace ZennoRel.Tests
             return ReadToPrompt();
         }
 
-        /// <summary>Signs in on the login page; returns the screen that follows.</summary>
-        public string SignIn(string userName, string password)
+        /// <summary>Signs in on the login page (submit: the button, or "enter PasswordEntry" for the keyboard's Done);
+        /// returns the screen that follows, then what the phone printed while the sign-in ran.</summary>
+        public string SignIn(string userName, string password, string submit = "tap SignInButton")
         {
             Run("type UserNameEntry " + userName);
             Run("type PasswordEntry " + password);
-            Run("tap SignInButton");
-            return Run("screen");
+            var printed = Run(submit);
+            return Run("screen") + printed;
         }
 
         string ReadToPrompt()

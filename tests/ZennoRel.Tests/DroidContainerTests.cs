@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using Android.App;
 using Autofac;
 using MobileApps.Core.Interfaces;
@@ -17,22 +16,17 @@ namespace ZennoRel.Tests
 	/// stand-in) and loads the app, whose AppInitializer.Init(new Setup()) builds the container.
 	/// </summary>
 	[Collection("DeviceHost")]
-	public class DroidContainerTests : IDisposable
+	public class DroidContainerTests : DataFolderTests
 	{
-		readonly string m_OldDataFolder = DeviceHost.DataFolder;
-		readonly string m_Folder = Directory.CreateTempSubdirectory("zennorel-droid-").FullName;
-
 		public DroidContainerTests()
 		{
-			DeviceHost.DataFolder = m_Folder;
 			DeviceHost.MainThreadId = Environment.CurrentManagedThreadId;
 		}
 
-		public void Dispose()
+		public override void Dispose()
 		{
 			DeviceHost.RunPending();
-			DeviceHost.DataFolder = m_OldDataFolder;
-			try { Directory.Delete(m_Folder, true); } catch (IOException) { } catch (UnauthorizedAccessException) { }
+			base.Dispose();
 		}
 
 		[Fact]

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
@@ -33,9 +32,7 @@ namespace ZennoRel.Tests
 		public void Job10_MyProfile_ShowsTheServersFigures_MessagesPullAndSettings()
 		{
 			using var phone = m_Jobs.Phone();
-			phone.Run("type UserNameEntry ann.lee");
-			phone.Run("type PasswordEntry ann-pass");
-			phone.Run("tap SignInButton");
+			phone.SignIn("ann.lee", "ann-pass");
 			phone.Run("tap My Profile");
 
 			// Ann Lee in data.json: US, Diamond since April 2012, legs 420/180 BV with 180/120 needed,
@@ -63,8 +60,7 @@ namespace ZennoRel.Tests
 			var lastUpdated = LastUpdated(phone.Run("screen"));
 			phone.Run("wait 1");
 
-			var data = File.ReadAllText(m_Jobs.DataFile);
-			try
+			m_Jobs.WithDataEdits(() =>
 			{
 				m_Jobs.EditData("\"volumeNeededForNextCycleLeft\": 180, \"volumeNeededForNextCycleRight\": 120, \"totalCycles\": 57",
 					"\"volumeNeededForNextCycleLeft\": 300, \"volumeNeededForNextCycleRight\": 60, \"totalCycles\": 61");
@@ -73,11 +69,7 @@ namespace ZennoRel.Tests
 					"\"doublePibAmountEarnedCurrentPeriod\": 140.00, \"doublePibLevel\": 1");
 				phone.Run("pull PullToRefreshContainer");
 				screen = phone.Run("screen");
-			}
-			finally
-			{
-				File.WriteAllText(m_Jobs.DataFile, data);
-			}
+			});
 			Assert.Contains("label [RecognitionRank] \"Blue Diamond\"", screen);
 			Assert.Contains("label [TotalLabel] \"Total Cycles: 61\"\nlabel [LeftLabel] \"L\"\nring 50%\nlabel \"300\\nmore needed\"\n"
 				+ "ring 80%\nlabel \"60\\nmore needed\"", screen);
@@ -96,23 +88,13 @@ namespace ZennoRel.Tests
 	/// spans and the member id).
 	/// </summary>
 	[Collection("DeviceHost")]
-	public class Job10ProfileFiguresTests : IDisposable
+	public class Job10ProfileFiguresTests : DataFolderTests
 	{
-		readonly string m_OldDataFolder = DeviceHost.DataFolder;
-		readonly string m_Folder = Directory.CreateTempSubdirectory("zennorel-job10-").FullName;
-
 		public Job10ProfileFiguresTests()
 		{
-			DeviceHost.DataFolder = m_Folder;
 			DeviceHost.MainThreadId = Environment.CurrentManagedThreadId;
 			Xamarin.Forms.Forms.Init(new MainActivity(), null);
 			new UI.App();
-		}
-
-		public void Dispose()
-		{
-			DeviceHost.DataFolder = m_OldDataFolder;
-			try { Directory.Delete(m_Folder, true); } catch (IOException) { }
 		}
 
 		/// <summary>The server's answer to Member/GetMember.</summary>

@@ -22,20 +22,13 @@ namespace ZennoRel.Tests
 			m_Fixture = fixture;
 		}
 
-		static void SignIn(DeviceDriver phone, string user, string password)
-		{
-			phone.Run("type UserNameEntry " + user);
-			phone.Run("type PasswordEntry " + password);
-			phone.Run("enter PasswordEntry");
-		}
-
 		[Fact]
 		public void Job1_ChosenNotificationSettingIsShownPostedAndKept_CancelChangesNothing()
 		{
 			var data = m_Fixture.NewDataFolder();
 			using (var phone = m_Fixture.Phone(data))
 			{
-				SignIn(phone, "dev.patel", "dev-pass");
+				phone.SignIn("dev.patel", "dev-pass", "enter PasswordEntry");
 				var page = phone.Run("tap PreferencesIcon") + phone.Run("screen");
 				Assert.Contains("SettingsPage \"SETTINGS\"", page);
 				foreach (var row in new[] { "[ChangeProfile]", "[Signout] \"Sign Out\"", "[About] \"About\"", "[PrivacyPolicy]", "[Terms] \"Terms of Use\"" })
@@ -72,7 +65,7 @@ namespace ZennoRel.Tests
 
 			using (var phone = m_Fixture.Phone(data, "--picture", picture, "--deny", "Camera"))
 			{
-				SignIn(phone, "ben.ortiz", "ben-pass");
+				phone.SignIn("ben.ortiz", "ben-pass");
 				phone.Run("tap PreferencesIcon");
 				phone.Run("tap ChangeProfile");
 				phone.Run("tap Take Photo");
@@ -96,7 +89,7 @@ namespace ZennoRel.Tests
 		{
 			using (var phone = m_Fixture.Phone())
 			{
-				SignIn(phone, "ben.ortiz", "ben-pass");
+				phone.SignIn("ben.ortiz", "ben-pass");
 				phone.Run("tap PreferencesIcon");
 				Assert.Contains("open https://www.belsator.com/en-ca/privacy-policy?", phone.Run("tap PrivacyPolicy"));
 				Assert.Contains("open https://www.belsator.com/en-ca/terms-of-use?", phone.Run("tap Terms"));
@@ -118,7 +111,7 @@ namespace ZennoRel.Tests
 			using (var phone = m_Fixture.Phone(data))
 			{
 				var before = Registrations(1001);
-				SignIn(phone, "ann.lee", "ann-pass");
+				phone.SignIn("ann.lee", "ann-pass");
 				var mine = Registrations(1001).Except(before).Single();
 
 				phone.Run("tap PreferencesIcon");
@@ -131,7 +124,7 @@ namespace ZennoRel.Tests
 					Thread.Sleep(100);
 				Assert.DoesNotContain(mine, Registrations(1001));
 
-				SignIn(phone, "ben.ortiz", "ben-pass");
+				phone.SignIn("ben.ortiz", "ben-pass");
 				var rows = phone.Run("screen");
 				Assert.Contains("\"Ben Ortiz advanced to Gold.", rows);
 				Assert.DoesNotContain("Ann Lee", rows);

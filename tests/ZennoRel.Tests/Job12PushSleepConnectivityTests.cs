@@ -23,13 +23,6 @@ namespace ZennoRel.Tests
 			m_Jobs = jobs;
 		}
 
-		static string SignIn(DeviceDriver phone, string userName, string password)
-		{
-			phone.Run("type UserNameEntry " + userName);
-			phone.Run("type PasswordEntry " + password);
-			return phone.Run("tap SignInButton") + phone.Run("screen");
-		}
-
 		static int Count(string text, string part) => Regex.Matches(text, Regex.Escape(part)).Count;
 
 		[Fact]
@@ -40,7 +33,7 @@ namespace ZennoRel.Tests
 			using (var phone = m_Jobs.Phone(data))
 			{
 				token = Regex.Match(phone.Startup, "push token handed to the app: (\\S+)").Groups[1].Value;
-				var shown = SignIn(phone, "ben.ortiz", "ben-pass");
+				var shown = phone.SignIn("ben.ortiz", "ben-pass");
 				Assert.Contains("MainTabsPage", shown);
 				var registered = Regex.Match(shown, "notification hub: registered " + Regex.Escape(token) + " tags 1002 as (\\S+)");
 				Assert.True(registered.Success, shown);
@@ -72,7 +65,7 @@ namespace ZennoRel.Tests
 			// Listeners are not doubled: one push registration, one page pushed per message.
 			phone.Run("sleep");
 			phone.Run("resume");
-			Assert.Equal(1, Count(SignIn(phone, "dev.patel", "dev-pass"), "notification hub: registered"));
+			Assert.Equal(1, Count(phone.SignIn("dev.patel", "dev-pass"), "notification hub: registered"));
 			phone.Run("tap My Profile");
 			phone.Run("sleep");
 			phone.Run("resume");

@@ -87,18 +87,14 @@ namespace ZennoRel.Tests
 		{
 			var annFolder = m_Jobs.NewDataFolder();
 			var benFolder = m_Jobs.NewDataFolder();
-			m_Jobs.EditData("\"tokenLifetimeSeconds\": 3600", "\"tokenLifetimeSeconds\": 600");
-			try
+			m_Jobs.WithDataEdits(() =>
 			{
+				m_Jobs.EditData("\"tokenLifetimeSeconds\": 3600", "\"tokenLifetimeSeconds\": 600");
 				using (var phone = m_Jobs.Phone(annFolder))
 					Assert.StartsWith("page ZennoRelNavigationPage > MainTabsPage", phone.SignIn("ann.lee", "ann-pass"));
 				using (var phone = m_Jobs.Phone(benFolder))
 					Assert.StartsWith("page ZennoRelNavigationPage > MainTabsPage", phone.SignIn("ben.ortiz", "ben-pass"));
-			}
-			finally
-			{
-				m_Jobs.EditData("\"tokenLifetimeSeconds\": 600", "\"tokenLifetimeSeconds\": 3600");
-			}
+			});
 
 			// Ann's token is inside the 15-minute margin: the refresh grant renews it for an hour.
 			using (var phone = m_Jobs.Phone(annFolder))

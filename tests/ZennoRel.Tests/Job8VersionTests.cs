@@ -28,8 +28,7 @@ namespace ZennoRel.Tests
 		[Fact]
 		public void Job1_SplashWithNoBreakingVersion_GoesOnToTheMember()
 		{
-			var original = File.ReadAllText(m_Fixture.DataFile);
-			try
+			m_Fixture.WithDataEdits(() =>
 			{
 				// Tokens of 10 minutes are inside the app's 15-minute margin: it refreshes at the splash.
 				m_Fixture.EditData("\"tokenLifetimeSeconds\": 3600", "\"tokenLifetimeSeconds\": 600");
@@ -45,18 +44,13 @@ namespace ZennoRel.Tests
 					Assert.Contains("MainTabsPage", screen);
 					Assert.Contains("You earned a Double PIB bonus", screen);
 				}
-			}
-			finally
-			{
-				File.WriteAllText(m_Fixture.DataFile, original);
-			}
+			});
 		}
 
 		[Fact]
 		public void Job2_BreakingVersion_ShowsTheUpgradePage()
 		{
-			var original = File.ReadAllText(m_Fixture.DataFile);
-			try
+			m_Fixture.WithDataEdits(() =>
 			{
 				m_Fixture.EditData(Android110, Android110.Replace("false", "true"));
 				using var phone = m_Fixture.Phone();
@@ -74,18 +68,13 @@ namespace ZennoRel.Tests
 				Assert.Contains("page UpgradePage", phone.SignIn("ann.lee", "ann-pass"));
 				phone.Run("tap UpdateApp");
 				Assert.Contains("dialog \"Error\" \"The update page could not be opened.\"", phone.Run("screen"));
-			}
-			finally
-			{
-				File.WriteAllText(m_Fixture.DataFile, original);
-			}
+			});
 		}
 
 		[Fact]
 		public void Job3_RetirementVersion_ShowsTheRetirementPage()
 		{
-			var original = File.ReadAllText(m_Fixture.DataFile);
-			try
+			m_Fixture.WithDataEdits(() =>
 			{
 				m_Fixture.EditData(Android110, "\"versionNumber\": \" 999.99 \", \"isBreaking\": true, \"url\": \"" + RetirementUrl + "\"");
 				using var phone = m_Fixture.Phone();
@@ -97,11 +86,7 @@ namespace ZennoRel.Tests
 				phone.Run("tap RerturnToLogin");
 				phone.Run("tap OK");
 				Assert.Contains("page LoginPage", phone.Run("screen"));
-			}
-			finally
-			{
-				File.WriteAllText(m_Fixture.DataFile, original);
-			}
+			});
 		}
 
 		/// <summary>A second server plays the stopped one: its port is closed, then it is started again on it.</summary>

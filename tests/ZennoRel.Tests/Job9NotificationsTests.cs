@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using Xunit;
 using ZennoRel.Localization;
@@ -46,9 +45,9 @@ namespace ZennoRel.Tests
 			phone.Run("tap Today is Eve Novak's birthday/Delete");
 			Assert.DoesNotContain(Rows(phone.Run("screen")), r => r.Contains("birthday"));
 
-			m_Jobs.EditData(LastNote, NewNote);
-			try
+			m_Jobs.WithDataEdits(() =>
 			{
+				m_Jobs.EditData(LastNote, NewNote);
 				// A load within 10 seconds of the last one is skipped.
 				phone.Run("wait 11");
 				phone.Run("pull NotificationListView");
@@ -56,21 +55,16 @@ namespace ZennoRel.Tests
 				Assert.Equal("  row 1 \"Eve Novak | Eve Novak advanced to Silver. 1h\"", rows[0]);
 				Assert.Equal(14, rows.Length);
 				Assert.DoesNotContain(rows, r => r.Contains("birthday"));
-			}
-			finally
-			{
-				m_Jobs.EditData(NewNote, LastNote);
-			}
+			});
 		}
 
 		[Fact]
 		public void Job1_NotificationsTab_ShowsTheServerErrorRow_ThenTheNoMessagesRow()
 		{
-			var original = File.ReadAllText(m_Jobs.DataFile);
-			// An age the server cannot turn into a date makes its messages call fail (500).
-			m_Jobs.EditData(FinnEvent, FinnEvent.Replace("12 }", "1e300 }"));
-			try
+			m_Jobs.WithDataEdits(() =>
 			{
+				// An age the server cannot turn into a date makes its messages call fail (500).
+				m_Jobs.EditData(FinnEvent, FinnEvent.Replace("12 }", "1e300 }"));
 				using var phone = m_Jobs.Phone();
 
 				Assert.Equal(new[] { $"  row 1 \"{Strings.server_error}\"" }, Rows(phone.SignIn("finn.kelly", "finn-pass")));
@@ -81,11 +75,7 @@ namespace ZennoRel.Tests
 				phone.Run("wait 11");
 				phone.Run("pull NotificationListView");
 				Assert.Equal(new[] { $"  row 1 \"{Strings.no_downline_messages}\"" }, Rows(phone.Run("screen")));
-			}
-			finally
-			{
-				File.WriteAllText(m_Jobs.DataFile, original);
-			}
+			});
 		}
 
 		[Fact]

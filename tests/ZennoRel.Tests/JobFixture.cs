@@ -48,6 +48,20 @@ namespace ZennoRel.Tests
             File.WriteAllText(DataFile, text.Replace(from, to));
         }
 
+        /// <summary>Runs a test part that edits the data file, then gives the file back as it was.</summary>
+        public void WithDataEdits(Action part)
+        {
+            var original = File.ReadAllText(DataFile);
+            try
+            {
+                part();
+            }
+            finally
+            {
+                File.WriteAllText(DataFile, original);
+            }
+        }
+
         public void Dispose()
         {
             Server.Dispose();

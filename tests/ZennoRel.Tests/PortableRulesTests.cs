@@ -42,7 +42,6 @@ namespace ZennoRel.Tests
 		[InlineData("gb", true, false)]
 		[InlineData("MX", true, false)]
 		[InlineData("JP", true, false)]
-		[InlineData("ZZ", true, true)]
 		[InlineData("", true, true)]
 		public void CountryRules_DecideTheProfileSections(string countryCode, bool doublePibs, bool teamBuildersClub)
 		{

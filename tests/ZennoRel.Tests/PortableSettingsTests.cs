@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
-using Android.App;
 using MobileApps.Core.DataObjects;
 using MobileApps.Core.Identity;
 using Xunit;
@@ -10,11 +8,10 @@ using ZennoRel.Portable.Interfaces;
 namespace ZennoRel.Tests
 {
 	/// <summary>
-	/// Helpers.Settings over the Plugin.Settings stand-in, which keeps its file in the device's data
-	/// folder; the collection keeps tests that move that folder from running at the same time.
+	/// Helpers.Settings over the Plugin.Settings stand-in, which keeps its file in the device's data folder.
 	/// </summary>
 	[Collection("DeviceHost")]
-	public class PortableSettingsTests : IDisposable
+	public class PortableSettingsTests : DataFolderTests
 	{
 		sealed class Environment : IEnvironmentConfigurations
 		{
@@ -28,20 +25,6 @@ namespace ZennoRel.Tests
 			};
 
 			public bool ShouldShowReturnToLoginButton => false;
-		}
-
-		readonly string m_OldDataFolder = DeviceHost.DataFolder;
-		readonly string m_Folder = Directory.CreateTempSubdirectory("zennorel-settings-").FullName;
-
-		public PortableSettingsTests()
-		{
-			DeviceHost.DataFolder = m_Folder;
-		}
-
-		public void Dispose()
-		{
-			DeviceHost.DataFolder = m_OldDataFolder;
-			try { Directory.Delete(m_Folder, true); } catch (IOException) { }
 		}
 
 		[Fact]
