@@ -115,7 +115,7 @@ namespace FFImageLoading.Forms
 		}
 
 		/// <summary>
-		/// Applied in order to the loaded picture (e.g. a circle crop).
+		/// The changes the XAML asks for on the loaded picture (e.g. a circle crop); nothing draws here.
 		/// </summary>
 		public List<ITransformation> Transformations { get; } = new List<ITransformation>();
 

@@ -1,6 +1,6 @@
-// Stand-in for the FFImageLoading.Transformations package: CircleTransformation, which crops a
-// picture to a circle with an optional border (BorderSize wide, BorderHexColor).
-using System.Globalization;
+// Stand-in for the FFImageLoading.Transformations package: CircleTransformation, the circle crop
+// with an optional border (BorderSize wide, BorderHexColor) that the XAML puts on a CachedImage.
+// No pixels are drawn here, so it only holds its settings.
 using FFImageLoading.Work;
 
 namespace FFImageLoading.Transformations
@@ -10,7 +10,5 @@ namespace FFImageLoading.Transformations
 		public double BorderSize { get; set; }
 
 		public string BorderHexColor { get; set; }
-
-		public string Key => string.Format(CultureInfo.InvariantCulture, "CircleTransformation,borderSize={0},borderHexColor={1}", BorderSize, BorderHexColor);
 	}
 }

@@ -38,19 +38,14 @@ namespace FFImageLoading.Config
 
 namespace FFImageLoading.Work
 {
-	/// <summary>A change applied to a loaded image (e.g. a circle crop); Key tells transformed results apart in the cache.</summary>
+	/// <summary>A change the XAML asks for on a loaded image (e.g. a circle crop).</summary>
 	public interface ITransformation
 	{
-		string Key { get; }
 	}
 
 	public enum InterpolationMode
 	{
-		Default = 0,
-		None = 1,
-		Low = 2,
-		Medium = 3,
-		High = 4
+		Default = 0
 	}
 }
 
@@ -60,8 +55,7 @@ namespace FFImageLoading.Cache
 	{
 		Memory,
 		Disk,
-		All,
-		None
+		All
 	}
 }
 

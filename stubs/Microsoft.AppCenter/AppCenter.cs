@@ -1,9 +1,8 @@
 // Stand-in for the App Center SDK (Microsoft.AppCenter, .Analytics, .Crashes): no service is
-// reached; what the app reports is only recorded in memory, and only for the services started,
-// as the real SDK drops reports of a service that was not started.
+// reached; what the app reports is written to standard error as the SDK's logcat lines, and only
+// for the services started, as the real SDK drops reports of a service that was not started.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 
 namespace Microsoft.AppCenter
 {
@@ -33,20 +32,11 @@ namespace Microsoft.AppCenter.Analytics
 {
 	public class Analytics
 	{
-		static readonly List<KeyValuePair<string, IDictionary<string, string>>> s_Events = new List<KeyValuePair<string, IDictionary<string, string>>>();
-
-		/// <summary>The events tracked since Analytics was started, oldest first.</summary>
-		public static IReadOnlyList<KeyValuePair<string, IDictionary<string, string>>> TrackedEvents
-		{
-			get { lock (s_Events) return s_Events.ToList(); }
-		}
-
 		public static void TrackEvent(string name, IDictionary<string, string> properties = null)
 		{
 			if (!AppCenter.IsStarted(typeof(Analytics))) return;
-			var copy = properties == null ? null : new Dictionary<string, string>(properties);
-			lock (s_Events)
-				s_Events.Add(new KeyValuePair<string, IDictionary<string, string>>(name, copy));
+			var values = properties == null ? "" : " " + string.Join(", ", properties);
+			Console.Error.WriteLine("D/AppCenterAnalytics: event " + name + values);
 		}
 	}
 }
@@ -55,19 +45,10 @@ namespace Microsoft.AppCenter.Crashes
 {
 	public class Crashes
 	{
-		static readonly List<Exception> s_Errors = new List<Exception>();
-
-		/// <summary>The errors tracked since Crashes was started, oldest first.</summary>
-		public static IReadOnlyList<Exception> TrackedErrors
-		{
-			get { lock (s_Errors) return s_Errors.ToList(); }
-		}
-
 		public static void TrackError(Exception exception, IDictionary<string, string> properties = null)
 		{
 			if (exception == null || !AppCenter.IsStarted(typeof(Crashes))) return;
-			lock (s_Errors)
-				s_Errors.Add(exception);
+			Console.Error.WriteLine("D/AppCenterCrashes: error " + exception.GetType().FullName + ": " + exception.Message);
 		}
 	}
 }

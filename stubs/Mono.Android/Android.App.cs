@@ -90,12 +90,7 @@ namespace Android.App
 
 	public enum NotificationImportance
 	{
-		None = 0,
-		Min = 1,
-		Low = 2,
-		Default = 3,
-		High = 4,
-		Max = 5
+		Default = 3
 	}
 
 	public class NotificationChannel : Java.Lang.Object
@@ -126,10 +121,7 @@ namespace Android.App
 			lock (m_Channels) m_Channels[channel.Id] = channel;
 		}
 	}
-}
 
-namespace Android.App
-{
 	/// <summary>Declares a service in the manifest.</summary>
 	[AttributeUsage(AttributeTargets.Class)]
 	public sealed class ServiceAttribute : Attribute

@@ -5,10 +5,7 @@ namespace Android.OS
 	public sealed class Bundle : Java.Lang.Object
 	{
 	}
-}
 
-namespace Android.OS
-{
 	public enum BuildVersionCodes
 	{
 		O = 26,

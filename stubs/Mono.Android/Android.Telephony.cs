@@ -4,9 +4,7 @@ namespace Android.Telephony
 	public enum PhoneType
 	{
 		None = 0,
-		Gsm = 1,
-		Cdma = 2,
-		Sip = 3
+		Gsm = 1
 	}
 
 	public class TelephonyManager : Java.Lang.Object

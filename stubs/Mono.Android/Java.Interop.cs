@@ -65,7 +65,6 @@ namespace Android.Runtime
 {
 	public enum JniHandleOwnership
 	{
-		DoNotTransfer = 0,
 		TransferLocalRef = 1
 	}
 

@@ -177,16 +177,9 @@ namespace Javax.Net.Ssl
 			}
 		}
 
-		/// <summary>Null trust managers mean the platform's default ones.</summary>
 		public void Init(IKeyManager[] km, ITrustManager[] tm, SecureRandom random)
 		{
-			if (tm == null)
-			{
-				var factory = TrustManagerFactory.GetInstance(TrustManagerFactory.DefaultAlgorithm);
-				factory.Init((KeyStore)null);
-				tm = factory.GetTrustManagers();
-			}
-			m_TrustManagers = tm;
+			m_TrustManagers = tm ?? throw new ArgumentNullException(nameof(tm));
 		}
 
 		public SSLSocketFactory SocketFactory

@@ -9,7 +9,6 @@ namespace Plugin.Media.Abstractions
 	{
 		Small,
 		Medium,
-		Large,
 		Full
 	}
 

@@ -6,7 +6,6 @@ namespace Plugin.Permissions.Abstractions
 {
 	public enum Permission
 	{
-		Unknown,
 		Camera,
 		Storage
 	}
@@ -14,9 +13,7 @@ namespace Plugin.Permissions.Abstractions
 	public enum PermissionStatus
 	{
 		Denied,
-		Disabled,
 		Granted,
-		Restricted,
 		Unknown
 	}
 

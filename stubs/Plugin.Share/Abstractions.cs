@@ -25,13 +25,8 @@ namespace Plugin.Share.Abstractions
 
 	public enum ShareUIActivityType
 	{
-		AirDrop,
 		AssignToContact,
 		CopyToPasteboard,
-		Mail,
-		Message,
-		PostToFacebook,
-		PostToTwitter,
 		Print,
 		SaveToCameraRoll
 	}

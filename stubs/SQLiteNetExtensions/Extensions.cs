@@ -1,10 +1,9 @@
-// Stand-in for SQLiteNetExtensions (WriteOperations/ReadOperations) and SQLiteNetExtensionsAsync on
+// Stand-in for SQLiteNetExtensions (WriteOperations) and SQLiteNetExtensionsAsync (WriteOperations/ReadOperations) on
 // sqlite-net: the app's tables declare no relationships, so "with children" is the element alone.
 // As in the real library, an element whose AutoIncrement key is still 0 is inserted (and gets its
 // new key); any other is inserted or replaced.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Linq.Expressions;
 using System.Threading.Tasks;
 using SQLite;
@@ -25,23 +24,6 @@ namespace SQLiteNetExtensions.Extensions
 
 		static bool IsDefault(object value) =>
 			value == null || value.Equals(Activator.CreateInstance(value.GetType()));
-	}
-
-	/// <summary>Used by the async operations; the app reads only through those.</summary>
-	internal static class ReadOperations
-	{
-		/// <summary>Throws when no row has that primary key.</summary>
-		public static T GetWithChildren<T>(this SQLiteConnection conn, object pk, bool recursive = false) where T : new()
-		{
-			return conn.Get<T>(pk);
-		}
-
-		public static List<T> GetAllWithChildren<T>(this SQLiteConnection conn, Expression<Func<T, bool>> filter = null, bool recursive = false)
-			where T : new()
-		{
-			var query = conn.Table<T>();
-			return (filter == null ? query : query.Where(filter)).ToList();
-		}
 	}
 }
 
@@ -72,13 +54,17 @@ namespace SQLiteNetExtensionsAsync.Extensions
 		/// <summary>Throws when no row has that primary key.</summary>
 		public static Task<T> GetWithChildrenAsync<T>(this SQLiteAsyncConnection conn, object pk, bool recursive = false) where T : new()
 		{
-			return WriteOperations.Locked(conn, c => c.GetWithChildren<T>(pk, recursive));
+			return WriteOperations.Locked(conn, c => c.Get<T>(pk));
 		}
 
 		public static Task<List<T>> GetAllWithChildrenAsync<T>(this SQLiteAsyncConnection conn, Expression<Func<T, bool>> filter = null,
 			bool recursive = false) where T : new()
 		{
-			return WriteOperations.Locked(conn, c => c.GetAllWithChildren(filter, recursive));
+			return WriteOperations.Locked(conn, c =>
+			{
+				var query = c.Table<T>();
+				return (filter == null ? query : query.Where(filter)).ToList();
+			});
 		}
 	}
 }

@@ -6,7 +6,6 @@
 // Redirects are handed back to the caller, not followed.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Net.Http.Headers;
@@ -341,18 +340,9 @@ namespace Square.OkHttp
 		SSLSocketFactory m_SslSocketFactory;
 		IHostnameVerifier m_HostnameVerifier;
 
-		internal SSLSocketFactory SslSocketFactory
-		{
-			get
-			{
-				if (m_SslSocketFactory != null) return m_SslSocketFactory;
-				var context = SSLContext.GetInstance("TLS");
-				context.Init(null, null, null);
-				return m_SslSocketFactory = context.SocketFactory;
-			}
-		}
+		internal SSLSocketFactory SslSocketFactory => m_SslSocketFactory;
 
-		internal IHostnameVerifier HostnameVerifier => m_HostnameVerifier ?? HttpsURLConnection.DefaultHostnameVerifier;
+		internal IHostnameVerifier HostnameVerifier => m_HostnameVerifier;
 
 		/// <summary>The connection pool, made at the first call with the settings then in force.</summary>
 		internal HttpClient Http

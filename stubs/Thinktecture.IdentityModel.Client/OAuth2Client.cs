@@ -77,7 +77,7 @@ namespace Thinktecture.IdentityModel.Client
 					ExceptionDispatchInfo.Capture(response.Exception).Throw();
 					return null;
 				case ResponseErrorType.Http:
-					return new TokenResponse(response.HttpStatusCode, response.HttpErrorReason);
+					return new TokenResponse();
 				default:
 					return new TokenResponse(response.Raw);
 			}

@@ -1,6 +1,5 @@
 // Stand-in for Thinktecture.IdentityModel.Client's TokenResponse: the token endpoint's JSON reply,
-// or the HTTP status of a failed call.
-using System.Net;
+// or a call that failed at the HTTP level.
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
@@ -15,11 +14,10 @@ namespace Thinktecture.IdentityModel.Client
 			Json = raw == null ? null : JObject.Parse(raw);
 		}
 
-		public TokenResponse(HttpStatusCode statusCode, string reason)
+		/// <summary>A reply that is neither a success nor a protocol error.</summary>
+		internal TokenResponse()
 		{
 			IsHttpError = true;
-			HttpErrorStatusCode = statusCode;
-			HttpErrorReason = reason;
 		}
 
 		public string Raw { get; }
@@ -28,8 +26,6 @@ namespace Thinktecture.IdentityModel.Client
 		public JObject Json { get; }
 
 		public bool IsHttpError { get; }
-		public HttpStatusCode HttpErrorStatusCode { get; }
-		public string HttpErrorReason { get; }
 
 		public bool IsError => IsHttpError || !string.IsNullOrWhiteSpace(Error);
 

@@ -12,7 +12,6 @@ namespace Xamarin.Essentials
 	public static class VersionTracking
 	{
 		const string VersionsKey = "versions=";
-		const string BuildsKey = "builds=";
 
 		static readonly object s_Lock = new object();
 		// Per data folder and version, so a fresh install or an upgrade in the same process counts.
@@ -32,29 +31,21 @@ namespace Xamarin.Essentials
 			}
 		}
 
-		/// <summary>Adds the current version and build to the trail; returns whether the version is new.</summary>
+		/// <summary>Adds the current version to the trail; returns whether the version is new.</summary>
 		static bool Track()
 		{
 			var path = Path.Combine(DeviceHost.DataFolder, "versiontracking.txt");
 			var lines = File.Exists(path) ? File.ReadAllLines(path) : new string[0];
-			var versions = Trail(lines, VersionsKey);
-			var builds = Trail(lines, BuildsKey);
-
-			var newVersion = !versions.Contains(DeviceHost.VersionName);
-			var newBuild = !builds.Contains(DeviceHost.VersionCode);
-			if (newVersion) versions.Add(DeviceHost.VersionName);
-			if (newBuild) builds.Add(DeviceHost.VersionCode);
-			if (newVersion || newBuild)
-			{
-				Directory.CreateDirectory(DeviceHost.DataFolder);
-				File.WriteAllLines(path, new[] { VersionsKey + string.Join("|", versions), BuildsKey + string.Join("|", builds) });
-			}
-			return newVersion;
-		}
-
-		static List<string> Trail(string[] lines, string key) =>
-			lines.Where(l => l.StartsWith(key, StringComparison.Ordinal))
-				.SelectMany(l => l.Substring(key.Length).Split(new[] { '|' }, StringSplitOptions.RemoveEmptyEntries))
+			var versions = lines.Where(l => l.StartsWith(VersionsKey, StringComparison.Ordinal))
+				.SelectMany(l => l.Substring(VersionsKey.Length).Split(new[] { '|' }, StringSplitOptions.RemoveEmptyEntries))
 				.ToList();
+
+			if (versions.Contains(DeviceHost.VersionName))
+				return false;
+			versions.Add(DeviceHost.VersionName);
+			Directory.CreateDirectory(DeviceHost.DataFolder);
+			File.WriteAllLines(path, new[] { VersionsKey + string.Join("|", versions) });
+			return true;
+		}
 	}
 }
