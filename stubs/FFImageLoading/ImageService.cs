@@ -41,12 +41,19 @@ namespace FFImageLoading
 			}
 		}
 
-		/// <summary>Replaces the settings; the caches are kept, as in FFImageLoading.</summary>
+		/// <summary>
+		/// Replaces the settings; the caches are kept, and so are the HttpClient and the logger set
+		/// before where the new settings leave them empty, as in FFImageLoading.
+		/// </summary>
 		public void Initialize(Configuration configuration)
 		{
 			if (configuration == null) throw new ArgumentNullException(nameof(configuration));
 			lock (m_Lock)
+			{
+				configuration.HttpClient = configuration.HttpClient ?? m_Config?.HttpClient;
+				configuration.Logger = configuration.Logger ?? m_Config?.Logger;
 				m_Config = configuration;
+			}
 		}
 
 		public Task InvalidateCacheEntryAsync(string key, CacheType cacheType)
