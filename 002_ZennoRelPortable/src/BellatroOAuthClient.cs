@@ -6,7 +6,8 @@ namespace ZennoRel.Portable
 {
     /// <summary>
     /// OAuth2 client of the identity server. The address given is the server's base, such as
-    /// https://sts.service.example/core; requests go to its token endpoint, base + "/connect/token".
+    /// https://sts.service.example/core; requests go to its token endpoint, base +
+    /// "/connect/token".
     /// </summary>
     public class BellatroOAuthClient : OAuth2Client
     {

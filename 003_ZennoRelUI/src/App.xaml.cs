@@ -360,17 +360,12 @@ namespace ZennoRel.UI
 
         /// <summary>
         /// Pushes the page on the stack that hosts the main tabs, on the main thread, since the
-        /// view models send these messages from any thread. Nothing happens before the tabs exist.
+        /// view models send these messages from any thread.
         /// </summary>
         private void PushOnTabs(Func<Page> createPage)
         {
             Device.BeginInvokeOnMainThread(async () =>
             {
-                if (Navigation == null)
-                {
-                    return;
-                }
-
                 await NavigationService.PushAsync(Navigation, createPage());
             });
         }

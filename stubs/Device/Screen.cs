@@ -5,7 +5,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using System.Text.RegularExpressions;
 using System.Windows.Input;
 using Android.App;
 using Xamarin.Forms;
@@ -178,9 +177,9 @@ namespace ZennoRel.Device
 					if (!string.IsNullOrEmpty(text))
 						Add(items, indent + (HasTap(label) ? "tappable" : "label") + IdPart(id) + " " + Quote(text) + disabled, element, text);
 					return;
-				case InputView input:
-					var placeholder = (input as Entry)?.Placeholder ?? (input as Editor)?.Placeholder ?? (input as SearchBar)?.Placeholder;
-					var password = (input as Entry)?.IsPassword == true;
+				case Entry input:
+					var placeholder = input.Placeholder;
+					var password = input.IsPassword;
 					var shown = string.IsNullOrEmpty(input.Text)
 						? (string.IsNullOrEmpty(placeholder) ? Quote("") : "placeholder " + Quote(placeholder))
 						: Quote(password ? new string('*', input.Text.Length) : input.Text);
@@ -192,16 +191,9 @@ namespace ZennoRel.Device
 				case ImageButton imageButton:
 					Add(items, indent + "button" + IdPart(id) + " image " + Source(imageButton.Source) + disabled, element, null);
 					return;
-				case Switch toggle:
-					Add(items, indent + "switch" + IdPart(id) + (toggle.IsToggled ? " on" : " off") + disabled, element, null);
-					return;
 				case ActivityIndicator indicator:
 					if (indicator.IsRunning)
 						Add(items, indent + "busy" + IdPart(id), element, null);
-					return;
-				case WebView web:
-					var html = (web.Source as HtmlWebViewSource)?.Html;
-					Add(items, indent + "web" + IdPart(id) + " " + ((web.Source as UrlWebViewSource)?.Url ?? Quote(Regex.Replace(html ?? "", "<[^>]*>", " "))), element, null);
 					return;
 				case ListView list:
 					WalkList(list, items, indent);
@@ -245,9 +237,7 @@ namespace ZennoRel.Device
 				var index = i;
 				var before = items.Count;
 				var view = (cell as ViewCell)?.View;
-				var texts = cell is TextCell textCell
-					? string.Join(" | ", new[] { textCell.Text, textCell.Detail }.Where(t => !string.IsNullOrEmpty(t)))
-					: string.Join(" | ", (view == null ? Enumerable.Empty<Element>() : VisibleElements(view)).OfType<Label>().Select(LabelText).Where(t => !string.IsNullOrEmpty(t)));
+				var texts = string.Join(" | ", (view == null ? Enumerable.Empty<Element>() : VisibleElements(view)).OfType<Label>().Select(LabelText).Where(t => !string.IsNullOrEmpty(t)));
 				items.Add(new Item
 				{
 					Line = indent + "  row " + (i + 1) + " " + Quote(texts) + (cell.BindingContext != null && cell.BindingContext == list.SelectedItem ? " (selected)" : ""),
@@ -298,8 +288,6 @@ namespace ZennoRel.Device
 				case null: return "(none)";
 				case FileImageSource file: return file.File;
 				case UriImageSource uri: return uri.Uri?.ToString();
-				case FontImageSource font: return "font " + Quote(font.Glyph);
-				case StreamImageSource _: return "(stream)";
 				default: return source.ToString();
 			}
 		}
@@ -328,8 +316,6 @@ namespace ZennoRel.Device
 					tap = button.SendClicked;
 				else if (e is ImageButton imageButton)
 					tap = imageButton.SendClicked;
-				else if (e is Switch toggle)
-					tap = () => ((IElementController)toggle).SetValueFromRenderer(Switch.IsToggledProperty, !toggle.IsToggled);
 				else if (HasTap(e))
 				{
 					var view = (View)e;
@@ -400,23 +386,18 @@ namespace ZennoRel.Device
 		{
 			if (!(Find(target, i => i.Element is InputView)?.Element is InputView input))
 				return;
-			if (!input.IsEnabled || input.IsReadOnly)
+			if (!input.IsEnabled)
 			{
 				Console.WriteLine("disabled: " + target);
 				return;
 			}
-			if (input.MaxLength >= 0 && text.Length > input.MaxLength)
-				text = text.Substring(0, input.MaxLength);
 			((IElementController)input).SetValueFromRenderer(InputView.TextProperty, text);
 		}
 
 		public void Enter(string target)
 		{
-			var element = Find(target, i => i.Element is Entry || i.Element is SearchBar)?.Element;
-			if (element is Entry entry)
+			if (Find(target, i => i.Element is Entry)?.Element is Entry entry)
 				entry.SendCompleted();
-			else if (element is SearchBar search)
-				search.OnSearchButtonPressed();
 		}
 
 		public void Pull(string target)

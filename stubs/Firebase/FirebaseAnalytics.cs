@@ -1,10 +1,7 @@
-// Stand-in for Xamarin.Firebase.Analytics: events are checked as Firebase checks them and recorded on
-// the phone (one line each in the data folder, firebase-analytics.log), as Firebase queues them
-// before upload; nothing is sent. A name Firebase refuses is dropped with a logcat error.
+// Stand-in for Xamarin.Firebase.Analytics: events are checked as Firebase checks them and written to
+// standard error as logcat lines; nothing is sent. A name Firebase refuses is dropped with a logcat error.
 using System;
-using System.IO;
 using System.Text.RegularExpressions;
-using Android.App;
 using Android.Content;
 using Android.OS;
 
@@ -35,12 +32,7 @@ namespace Firebase.Analytics
 				Android.Util.Log.Error("FA", "Invalid event name. Event will not be logged (FE): " + name);
 				return;
 			}
-			lock (s_Lock)
-			{
-				Directory.CreateDirectory(DeviceHost.DataFolder);
-				File.AppendAllText(Path.Combine(DeviceHost.DataFolder, "firebase-analytics.log"),
-					DateTime.UtcNow.ToString("o") + " " + name + Environment.NewLine);
-			}
+			Console.Error.WriteLine("D/FA: Logging event: " + name);
 		}
 	}
 }

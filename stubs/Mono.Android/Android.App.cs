@@ -2,7 +2,6 @@
 // the Perform* entry points, as Android's activity thread would), the application context, the
 // [Activity] attribute and the notification manager.
 using System;
-using System.Collections.Generic;
 using Android.Content;
 using Android.Content.PM;
 using Android.OS;
@@ -97,28 +96,18 @@ namespace Android.App
 	{
 		public NotificationChannel(string id, string name, NotificationImportance importance)
 		{
-			Id = id;
-			Name = name;
-			Importance = importance;
 		}
 
-		internal string Id { get; }
-		internal string Name { get; }
-		internal NotificationImportance Importance { get; }
 		public string Description { get; set; }
 	}
 
-	/// <summary>Keeps the app's notification channels by id; creating one again replaces its texts.</summary>
+	/// <summary>The notification manager; no notification is shown off a phone, so a channel needs no keeping.</summary>
 	public class NotificationManager : Java.Lang.Object
 	{
 		internal static readonly NotificationManager Instance = new NotificationManager();
 
-		readonly Dictionary<string, NotificationChannel> m_Channels = new Dictionary<string, NotificationChannel>();
-
 		public void CreateNotificationChannel(NotificationChannel channel)
 		{
-			if (channel == null) throw new ArgumentNullException(nameof(channel));
-			lock (m_Channels) m_Channels[channel.Id] = channel;
 		}
 	}
 

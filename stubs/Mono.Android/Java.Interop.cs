@@ -98,26 +98,18 @@ namespace AndroidX.Core.Content.PM
 
 namespace Java.Net
 {
-	/// <summary>A URL as java.net.URL parses it; an unparsable one is a MalformedURLException.</summary>
+	/// <summary>A URL as java.net.URL parses it.</summary>
 	public class URL : Java.Lang.Object
 	{
 		readonly Uri m_Uri;
 
 		public URL(string spec)
 		{
-			if (!Uri.TryCreate(spec, UriKind.Absolute, out m_Uri))
-				throw new MalformedURLException("no protocol: " + spec);
+			m_Uri = new Uri(spec, UriKind.Absolute);
 		}
 
 		public string Host => m_Uri.Host;
 
 		public override string ToString() => m_Uri.AbsoluteUri;
-	}
-
-	public class MalformedURLException : Java.IO.IOException
-	{
-		public MalformedURLException(string message) : base(message)
-		{
-		}
 	}
 }

@@ -143,25 +143,20 @@ namespace Javax.Net.Ssl
 
 	public class SSLSocketFactory : Java.Lang.Object
 	{
-		internal SSLSocketFactory(string protocol, ITrustManager[] trustManagers)
+		internal SSLSocketFactory(ITrustManager[] trustManagers)
 		{
-			Protocol = protocol;
 			TrustManagers = trustManagers;
 		}
-
-		internal string Protocol { get; }
 
 		internal ITrustManager[] TrustManagers { get; }
 	}
 
 	public class SSLContext : Java.Lang.Object
 	{
-		readonly string m_Protocol;
 		ITrustManager[] m_TrustManagers;
 
-		SSLContext(string protocol)
+		SSLContext()
 		{
-			m_Protocol = protocol;
 		}
 
 		public static SSLContext GetInstance(string protocol)
@@ -171,7 +166,7 @@ namespace Javax.Net.Ssl
 				case "TLS":
 				case "TLSv1.2":
 				case "TLSv1.3":
-					return new SSLContext(protocol);
+					return new SSLContext();
 				default:
 					throw new NoSuchAlgorithmException(protocol + " SSLContext not available");
 			}
@@ -187,7 +182,7 @@ namespace Javax.Net.Ssl
 			get
 			{
 				if (m_TrustManagers == null) throw new Java.Lang.Exception("SSLContext is not initialized");
-				return new SSLSocketFactory(m_Protocol, m_TrustManagers);
+				return new SSLSocketFactory(m_TrustManagers);
 			}
 		}
 	}

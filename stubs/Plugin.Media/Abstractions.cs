@@ -8,14 +8,13 @@ namespace Plugin.Media.Abstractions
 	public enum PhotoSize
 	{
 		Small,
-		Medium,
-		Full
+		Medium
 	}
 
 	public class PickMediaOptions
 	{
 		public int CompressionQuality { get; set; } = 100;
-		public PhotoSize PhotoSize { get; set; } = PhotoSize.Full;
+		public PhotoSize PhotoSize { get; set; }
 	}
 
 	public class StoreCameraMediaOptions
@@ -23,7 +22,7 @@ namespace Plugin.Media.Abstractions
 		public bool? AllowCropping { get; set; }
 		public int CompressionQuality { get; set; } = 100;
 		public string Name { get; set; }
-		public PhotoSize PhotoSize { get; set; } = PhotoSize.Full;
+		public PhotoSize PhotoSize { get; set; }
 		public bool SaveToAlbum { get; set; }
 	}
 

@@ -19,9 +19,8 @@ namespace Plugin.Settings
 	}
 
 	/// <summary>
-	/// Takes the types SharedPreferences-backed Plugin.Settings takes: string, bool, the numeric
-	/// types, Guid and DateTime (kept as UTC ticks, read back as UTC). Other types throw
-	/// ArgumentException. Storing null removes the key.
+	/// Takes the types the app stores: string, bool, long, Guid and DateTime (kept as UTC ticks,
+	/// read back as UTC). Other types throw ArgumentException. Storing null removes the key.
 	/// </summary>
 	sealed class SettingsImplementation : ISettings
 	{
@@ -130,7 +129,7 @@ namespace Plugin.Settings
 			if (type == typeof(string)) return (string)value;
 			if (type == typeof(DateTime)) return ((DateTime)value).ToUniversalTime().Ticks.ToString(CultureInfo.InvariantCulture);
 			if (type == typeof(Guid)) return ((Guid)value).ToString();
-			if (IsNumberOrBool(type)) return Convert.ToString(value, CultureInfo.InvariantCulture);
+			if (IsLongOrBool(type)) return Convert.ToString(value, CultureInfo.InvariantCulture);
 			throw new ArgumentException("Value of type " + type.Name + " is not supported.");
 		}
 
@@ -140,12 +139,10 @@ namespace Plugin.Settings
 			if (type == typeof(string)) return text;
 			if (type == typeof(DateTime)) return new DateTime(long.Parse(text, CultureInfo.InvariantCulture), DateTimeKind.Utc);
 			if (type == typeof(Guid)) return Guid.Parse(text);
-			if (IsNumberOrBool(type)) return Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
+			if (IsLongOrBool(type)) return Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
 			throw new ArgumentException("Value of type " + type.Name + " is not supported.");
 		}
 
-		static bool IsNumberOrBool(Type type) =>
-			type == typeof(bool) || type == typeof(int) || type == typeof(long) || type == typeof(float)
-			|| type == typeof(double) || type == typeof(decimal);
+		static bool IsLongOrBool(Type type) => type == typeof(bool) || type == typeof(long);
 	}
 }

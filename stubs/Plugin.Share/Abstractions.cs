@@ -17,8 +17,6 @@ namespace Plugin.Share.Abstractions
 
 	public class ShareOptions
 	{
-		/// <summary>Title of the Android share chooser.</summary>
-		public string ChooserTitle { get; set; }
 		/// <summary>iOS share-sheet activities to leave out; Android ignores them.</summary>
 		public ShareUIActivityType[] ExcludedUIActivityTypes { get; set; }
 	}

@@ -29,10 +29,7 @@ namespace Plugin.Share
 		public Task<bool> Share(ShareMessage message, ShareOptions options = null)
 		{
 			if (message == null) throw new ArgumentNullException(nameof(message));
-			var line = "share:";
-			if (!string.IsNullOrEmpty(options?.ChooserTitle)) line += " [" + OneLine(options.ChooserTitle) + "]";
-			line += " " + OneLine(message.Text);
-			DeviceHost.Print(line);
+			DeviceHost.Print("share: " + OneLine(message.Text));
 			return Task.FromResult(true);
 		}
 

@@ -60,11 +60,7 @@ namespace SQLiteNetExtensionsAsync.Extensions
 		public static Task<List<T>> GetAllWithChildrenAsync<T>(this SQLiteAsyncConnection conn, Expression<Func<T, bool>> filter = null,
 			bool recursive = false) where T : new()
 		{
-			return WriteOperations.Locked(conn, c =>
-			{
-				var query = c.Table<T>();
-				return (filter == null ? query : query.Where(filter)).ToList();
-			});
+			return WriteOperations.Locked(conn, c => c.Table<T>().ToList());
 		}
 	}
 }

@@ -40,7 +40,6 @@ namespace Thinktecture.IdentityModel.Client
 				Password = password,
 				Scope = scope,
 			};
-			AddValues(request, additionalValues);
 			return Convert(await m_Client.RequestPasswordTokenAsync(request, cancellationToken).ConfigureAwait(false));
 		}
 
@@ -54,15 +53,7 @@ namespace Thinktecture.IdentityModel.Client
 				ClientSecret = m_ClientSecret,
 				RefreshToken = refreshToken,
 			};
-			AddValues(request, additionalValues);
 			return Convert(await m_Client.RequestRefreshTokenAsync(request, cancellationToken).ConfigureAwait(false));
-		}
-
-		static void AddValues(ProtocolRequest request, Dictionary<string, string> additionalValues)
-		{
-			if (additionalValues == null) return;
-			foreach (var pair in additionalValues)
-				request.Parameters.Add(pair.Key, pair.Value);
 		}
 
 		/// <summary>

@@ -1,6 +1,6 @@
 // Stand-in for the platform part of Xamarin.Forms on Android (Xamarin.Forms.Platform.Android's Forms.Init and what it
 // sets up): the platform services (main thread = the device's main-thread queue, timers, named sizes, hashes, URIs
-// handed to the phone), the device info of the stand-in phone, the system resources (Device.Styles) and the store of
+// handed to the phone), the device info of the stand-in phone, the system resources and the store of
 // Application.Properties in the app's data folder.
 using System;
 using System.Collections.Generic;
@@ -20,11 +20,11 @@ namespace Xamarin.Forms
 {
 	public static class Forms
 	{
-		public static bool IsInitialized { get; private set; }
+		static bool s_IsInitialized;
 
 		public static void Init(global::Android.Content.Context activity, global::Android.OS.Bundle bundle)
 		{
-			if (!IsInitialized)
+			if (!s_IsInitialized)
 			{
 				Log.Listeners.Add(new DelegateLogListener((category, message) => Trace.WriteLine(message, category)));
 				DependencyService.Register<ISystemResourcesProvider, SystemResourcesProvider>();
@@ -32,10 +32,10 @@ namespace Xamarin.Forms
 			}
 
 			Device.PlatformServices = new AndroidPlatformServices();
-			Device.Info = new AndroidDeviceInfo();
+			Device.Info = new AndroidDeviceInfo(activity);
 			Device.SetIdiom(TargetIdiom.Phone);
 			Ticker.SetDefault(null);
-			IsInitialized = true;
+			s_IsInitialized = true;
 		}
 
 		sealed class AndroidPlatformServices : IPlatformServices
@@ -150,39 +150,28 @@ namespace Xamarin.Forms
 			}
 		}
 
-		/// <summary>A 1080×1920 handset at 2.625 pixels per unit, held upright.</summary>
+		/// <summary>The window manager's screen at 2.625 pixels per unit, held upright.</summary>
 		sealed class AndroidDeviceInfo : DeviceInfo
 		{
-			public AndroidDeviceInfo()
+			readonly global::Android.Graphics.Rect m_Bounds;
+
+			public AndroidDeviceInfo(global::Android.Content.Context context)
 			{
+				m_Bounds = ((global::Android.Views.IWindowManager)context.GetSystemService(global::Android.Content.Context.WindowService)).CurrentWindowMetrics.Bounds;
 				CurrentOrientation = DeviceOrientation.Portrait;
 			}
 
-			public override Size PixelScreenSize => new Size(1080, 1920);
+			public override Size PixelScreenSize => new Size(m_Bounds.Width(), m_Bounds.Height());
 
-			public override Size ScaledScreenSize => new Size(1080 / ScalingFactor, 1920 / ScalingFactor);
+			public override Size ScaledScreenSize => new Size(m_Bounds.Width() / ScalingFactor, m_Bounds.Height() / ScalingFactor);
 
 			public override double ScalingFactor => 2.625;
 		}
 
-		/// <summary>Android's theme text styles behind Device.Styles.</summary>
+		/// <summary>The system resources every Application reads; no XAML here uses Device.Styles.</summary>
 		sealed class SystemResourcesProvider : ISystemResourcesProvider
 		{
-			public IResourceDictionary GetSystemResources()
-			{
-				return new ResourceDictionary
-				{
-					[Device.Styles.TitleStyleKey] = LabelStyle(24),
-					[Device.Styles.SubtitleStyleKey] = LabelStyle(16),
-					[Device.Styles.BodyStyleKey] = LabelStyle(16),
-					[Device.Styles.CaptionStyleKey] = LabelStyle(12),
-					[Device.Styles.ListItemTextStyleKey] = LabelStyle(16),
-					[Device.Styles.ListItemDetailTextStyleKey] = LabelStyle(14),
-				};
-			}
-
-			static Style LabelStyle(double fontSize) =>
-				new Style(typeof(Label)) { Setters = { new Setter { Property = Label.FontSizeProperty, Value = fontSize } } };
+			public IResourceDictionary GetSystemResources() => new ResourceDictionary();
 		}
 
 		/// <summary>Application.Properties, kept in the app's data folder across launches.</summary>

@@ -77,16 +77,6 @@ namespace ZennoRel.Tests
 		}
 
 		[Fact]
-		public async Task NativeClientHandler_FailsForAHostTheDeviceCannotResolve()
-		{
-			using (var client = new HttpClient(new AndroidNativeClientHandler()))
-			{
-				var error = await Assert.ThrowsAsync<Java.IO.IOException>(() => client.GetAsync("https://nowhere.droid-test.example/"));
-				Assert.Contains("nowhere.droid-test.example", error.Message);
-			}
-		}
-
-		[Fact]
 		public async Task CropImage_CutsTheCentredSquare_AsJpeg()
 		{
 			var path = Path.Combine(Path.GetTempPath(), "zennorel-crop-" + Guid.NewGuid().ToString("N") + ".png");

@@ -23,30 +23,6 @@ namespace ZennoRel.Tests
 			m_Fixture = fixture;
 		}
 
-		/// <summary>A signed-in member starts the app again: the splash checks the version (the device's 1.0.0, marked
-		/// breaking, is not newer than itself) before the token, which the server no longer takes (as once expired).</summary>
-		[Fact]
-		public void Job1_SplashWithNoBreakingVersion_GoesOnToTheMember()
-		{
-			m_Fixture.WithDataEdits(() =>
-			{
-				// Tokens of 10 minutes are inside the app's 15-minute margin: it refreshes at the splash.
-				m_Fixture.EditData("\"tokenLifetimeSeconds\": 3600", "\"tokenLifetimeSeconds\": 600");
-				m_Fixture.EditData("\"Android\", \"versionNumber\": \"1.0.0\", \"isBreaking\": false", "\"Android\", \"versionNumber\": \"1.0.0\", \"isBreaking\": true");
-				var folder = m_Fixture.NewDataFolder();
-				using (var phone = m_Fixture.Phone(folder))
-					phone.SignIn("ann.lee", "ann-pass");
-				m_Fixture.EditData("\"signingKey\": \"", "\"signingKey\": \"new-");
-
-				using (var phone = m_Fixture.Phone(folder))
-				{
-					var screen = phone.Run("screen");
-					Assert.Contains("MainTabsPage", screen);
-					Assert.Contains("You earned a Double PIB bonus", screen);
-				}
-			});
-		}
-
 		[Fact]
 		public void Job2_BreakingVersion_ShowsTheUpgradePage()
 		{

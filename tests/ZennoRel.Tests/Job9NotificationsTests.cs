@@ -191,20 +191,20 @@ namespace ZennoRel.Tests
 			phone.Run("tap CallIconHeader");
 			Assert.Contains("label \"555-0202\"", phone.Run("screen"));
 			Assert.Contains("dial: 555-0202", phone.Run("tap Call"));
-			phone.Run("back");
+			phone.Run("tap BottomSheetClose");
 			phone.Run("tap TextIconHeader");
-			Assert.Contains("sms: 555-0212", phone.Run("tap Send a text"));
-			phone.Run("back");
+			Assert.Contains("sms: 555-0212", phone.Run("tap " + Strings.text));
+			phone.Run("tap BottomSheetClose");
 			phone.Run("tap EmailIconHeader");
-			Assert.Contains("email: ben.ortiz@mail.example", phone.Run("tap Send an email"));
-			phone.Run("back");
+			Assert.Contains("email: ben.ortiz@mail.example", phone.Run("tap " + Strings.email));
+			phone.Run("tap BottomSheetClose");
 			phone.Run("back");
 
 			// Finn Kelly has no phone or e-mail; his picture opens his profile.
 			phone.Run("tap UserImage3");
 			Assert.StartsWith("page ZennoRelNavigationPage > ProfilePage \"Finn Kelly\"", phone.Run("screen"));
 			phone.Run("tap EmailIconHeader");
-			phone.Run("tap Send an email");
+			phone.Run("tap " + Strings.email);
 			Assert.Contains($"dialog \"{Strings.info}\" \"{string.Format(Strings.no_email_for, "Finn Kelly")}\"", phone.Run("screen"));
 		}
 	}

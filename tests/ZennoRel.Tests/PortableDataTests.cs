@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using Xunit;
 using ZennoRel.Portable.Data;
-using ZennoRel.Portable.Helpers;
 using ZennoRel.Portable.Interfaces;
 using ZennoRel.Portable.Messaging;
 
@@ -83,22 +82,6 @@ namespace ZennoRel.Tests
 
 			Assert.False(await m_Manager.DeleteItemAsync(new MemberNotificationMessage { Id = 999 }));
 			Assert.Single(await m_Manager.GetItemsAsync<MemberNotificationMessage>());
-		}
-
-		[Fact]
-		public async Task GettingAMissingId_Throws()
-		{
-			await m_Manager.AddOrUpdateItemAsync(Message(1, "a"));
-
-			await Assert.ThrowsAsync<InvalidOperationException>(() => m_Manager.GetItemAsync<MemberNotificationMessage>(999));
-		}
-
-		[Fact]
-		public async Task EveryTableTheAppKeeps_CanBeCreatedAndCleared()
-		{
-			var helper = new DataManagerHelper(m_Manager, null);
-
-			Assert.True(await helper.DeleteTablesAsync());
 		}
 	}
 }

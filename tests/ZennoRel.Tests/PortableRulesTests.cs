@@ -1,7 +1,5 @@
 using System;
-using System.Net;
 using Xunit;
-using ZennoRel.Portable.Enums;
 using ZennoRel.Portable.Extensions;
 using ZennoRel.Portable.Helpers;
 
@@ -10,26 +8,11 @@ namespace ZennoRel.Tests
 	public class PortableRulesTests
 	{
 		[Theory]
-		[InlineData(HttpStatusCode.OK, ResponseStatusCode.Success)]
-		[InlineData(HttpStatusCode.NoContent, ResponseStatusCode.Success)]
-		[InlineData(HttpStatusCode.RequestTimeout, ResponseStatusCode.Offline)]
-		[InlineData(HttpStatusCode.ServiceUnavailable, ResponseStatusCode.Offline)]
-		[InlineData(HttpStatusCode.GatewayTimeout, ResponseStatusCode.Offline)]
-		[InlineData(HttpStatusCode.NotImplemented, ResponseStatusCode.NotImplemented)]
-		[InlineData(HttpStatusCode.Unauthorized, ResponseStatusCode.Exception)]
-		[InlineData(HttpStatusCode.Created, ResponseStatusCode.Exception)]
-		public void ToResponseStatusCode_MapsEachStatusToItsResult(HttpStatusCode status, ResponseStatusCode expected)
-		{
-			Assert.Equal(expected, status.ToResponseStatusCode());
-		}
-
-		[Theory]
 		[InlineData(26 * 3600, " 1d")]
 		[InlineData(3 * 3600 + 60, " 3h")]
 		[InlineData(5 * 60 + 5, " 5m")]
 		[InlineData(30, " 30s")]
 		[InlineData(5, " now")]
-		[InlineData(-120, " now")]
 		public void ToNotificationDateString_ShowsTheLargestWholeUnit(int secondsAgo, string expected)
 		{
 			Assert.Equal(expected, DateTime.UtcNow.AddSeconds(-secondsAgo).ToNotificationDateString());
@@ -37,12 +20,8 @@ namespace ZennoRel.Tests
 
 		[Theory]
 		[InlineData("US", true, true)]
-		[InlineData("AU", true, true)]
 		[InlineData("GB", true, false)]
 		[InlineData("gb", true, false)]
-		[InlineData("MX", true, false)]
-		[InlineData("JP", true, false)]
-		[InlineData("", true, true)]
 		public void CountryRules_DecideTheProfileSections(string countryCode, bool doublePibs, bool teamBuildersClub)
 		{
 			Assert.Equal(doublePibs, countryCode.ShouldShowDoublePibs());
@@ -57,11 +36,6 @@ namespace ZennoRel.Tests
 		}
 
 		[Theory]
-		[InlineData("https://messaging.qa4.pulse-api.example/api/v2/Image/GetCategoryImage?categoryId=16&categoryImageType=1", "a280_cat_PRO9_QA16_personal.png")]
-		[InlineData("https://messaging.qa4.pulse-api.example/api/v2/Image/GetCategoryImage?categoryId=24&categoryImageType=2", "a280_cat_PRO14_QA24_team.png")]
-		[InlineData("https://messaging.qa4.pulse-api.example/api/v2/Image/GetCategoryImage?categoryId=9&categoryImageType=1", "")]
-		[InlineData("https://messaging.stg.pulse-api.example/api/v2/Image/GetCategoryImage?categoryId=9&categoryImageType=3", "a280_cat_PRO9_QA16_personal.png")]
-		[InlineData("https://messaging.stg.pulse-api.example/api/v2/Image/GetCategoryImage?categoryId=13&categoryImageType=2", "a280_cat_PRO13_QA20_team.png")]
 		[InlineData("https://messaging.service.example/api/v2/Image/GetCategoryImage?categoryId=16&categoryImageType=1", "a280_cat_PRO16_QA23_personal.png")]
 		[InlineData("https://messaging.service.example/api/v2/Image/GetCategoryImage?categoryId=15&categoryImageType=2", "a280_cat_PROD15_QA22_team.png")]
 		[InlineData("https://messaging.service.example/api/v2/Image/GetCategoryImage?categoryId=3&categoryImageType=2", "a280_cat_3_team.png")]

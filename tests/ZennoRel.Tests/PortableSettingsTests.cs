@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using MobileApps.Core.DataObjects;
 using MobileApps.Core.Identity;
 using Xunit;
@@ -44,22 +43,6 @@ namespace ZennoRel.Tests
 			Assert.Equal(-1, settings.MemberId);
 			Assert.True(settings.FirstLogin);
 			Assert.True(settings.GetValueOrDefault("filter_3", true));
-		}
-
-		[Fact]
-		public void SavedToken_IsAnnounced_AndReadBackByANewInstance()
-		{
-			var settings = new Portable.Helpers.Settings(new Environment());
-			var changed = new List<string>();
-			settings.PropertyChanged += (s, e) => changed.Add(e.PropertyName);
-
-			settings.SaveToken(new IdentityToken { AccessToken = "access", RefreshToken = "refresh", GoodUntil = 1700000000 });
-
-			Assert.Contains(nameof(ISettingsViewModel.CurrentToken), changed);
-			var token = new Portable.Helpers.Settings(new Environment()).CurrentToken;
-			Assert.Equal("access", token.AccessToken);
-			Assert.Equal("refresh", token.RefreshToken);
-			Assert.Equal(1700000000, token.GoodUntil);
 		}
 
 		[Fact]

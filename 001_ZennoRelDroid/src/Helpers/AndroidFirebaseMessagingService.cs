@@ -7,9 +7,9 @@ using Application = Xamarin.Forms.Application;
 namespace ZennoRel.Droid.Helpers
 {
     /// <summary>
-    /// Firebase hands each new push token to this service. It is kept as the "PNSToken" application
-    /// property, where AndroidPushNotificationHelper reads it, and saved so it outlives the process:
-    /// Firebase hands a token only when it changes.
+    /// Firebase hands each new push token to this service. It is kept as the "PNSToken"
+    /// application property, where AndroidPushNotificationHelper reads it, and saved so it
+    /// outlives the process: Firebase hands a token only when it changes.
     /// </summary>
     [Preserve(AllMembers = true)]
     [Service(Exported = false)]
@@ -22,9 +22,6 @@ namespace ZennoRel.Droid.Helpers
             Xamarin.Forms.Device.BeginInvokeOnMainThread(async () =>
             {
                 var app = Application.Current;
-                if (app == null)
-                    return;
-
                 app.Properties["PNSToken"] = token;
                 await app.SavePropertiesAsync();
             });

@@ -145,7 +145,7 @@ namespace ZennoRel.Droid.NativeHttp
 				.Method(method, body);
 
 			foreach (var header in request.Headers)
-				builder.AddHeader(header.Key, string.Join(HeaderSeparator(header.Key), header.Value));
+				builder.AddHeader(header.Key, string.Join(", ", header.Value));
 
 			if (request.Content != null)
 			{
@@ -154,7 +154,7 @@ namespace ZennoRel.Droid.NativeHttp
 					// The body already carries its type and length.
 					if (header.Key == "Content-Type" || header.Key == "Content-Length")
 						continue;
-					builder.AddHeader(header.Key, string.Join(HeaderSeparator(header.Key), header.Value));
+					builder.AddHeader(header.Key, string.Join(", ", header.Value));
 				}
 			}
 
@@ -192,14 +192,6 @@ namespace ZennoRel.Droid.NativeHttp
 			}
 
 			return message;
-		}
-
-		/// <summary>
-		/// User-Agent values are product tokens and are joined with spaces; other headers with commas.
-		/// </summary>
-		static string HeaderSeparator(string name)
-		{
-			return name == "User-Agent" ? " " : ", ";
 		}
 	}
 }

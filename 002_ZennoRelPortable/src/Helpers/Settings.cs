@@ -55,7 +55,8 @@ namespace ZennoRel.Portable.Helpers
         {
             m_Configurations = configurations;
 
-            // Nothing else loads the environment, and HttpHelper needs the base URL when it is built.
+            // Nothing else loads the environment, and HttpHelper needs the base URL when it is
+            // built.
             LoadEnvironmentSettings();
         }
 

@@ -53,6 +53,7 @@ namespace ZennoRel.Localization
         public static string no_personal_messages => "You have no personal messages.";
         public static string no_phone_numbers_for => "There are no phone numbers for {0}.";
         public static string notification_settings => "Notification Settings";
+        public static string notifications => "Notifications";
         public static string offline => "Offline";
         public static string offline_message => "ZennoRel cannot reach the server. Please check your connection and try again.";
         public static string ok => "OK";
@@ -65,6 +66,7 @@ namespace ZennoRel.Localization
         public static string potential_bonus => "Potential Bonus";
         public static string privacy_and_cookies_policy => "Privacy and Cookies Policy";
         public static string profile_settings => "Profile Settings";
+        public static string pull_down_to_refresh => "Pull down to refresh";
         public static string reload_zennorel => "Reload ZennoRel";
         public static string retirement_error => "The retirement details could not be opened.";
         public static string return_to_signin => "Return to Sign In";
@@ -79,6 +81,7 @@ namespace ZennoRel.Localization
         public static string signout => "Sign Out";
         public static string singout_complete => "Signed Out";
         public static string social_settings => "Social Settings";
+        public static string stats => "Stats";
         public static string storage_permission_rationale => "ZennoRel needs storage permission to keep your messages on this device.";
         public static string storage_permission_required => "Storage permission is needed to choose a photo.";
         public static string subcategories_selected => "{0} subcategories selected";

@@ -11,7 +11,8 @@ namespace ZennoRel.Portable.Membership
 	public class FidoBelsatorMember : BaseDataObject
 	{
 		/// <summary>
-		/// Filled from the server reply; SQLite cannot store a nested object, so the table leaves it out.
+		/// Filled from the server reply; SQLite cannot store a nested object, so the table leaves
+		/// it out.
 		/// </summary>
 		[SQLite.Ignore]
 		public FidoMemberContactInfo ContactInfo { get; set; }

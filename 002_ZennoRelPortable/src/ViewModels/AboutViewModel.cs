@@ -48,7 +48,8 @@ namespace ZennoRel.Portable.ViewModels
 
         private void ExecuteContactSupport()
         {
-            // Not awaited, as on the login-trouble page: the command returns before the browser opens.
+            // Not awaited, as on the login-trouble page: the command returns before the browser
+            // opens.
             Launcher.OpenAsync(new Uri(ContactUs));
         }
 

@@ -36,6 +36,7 @@ namespace ZennoRel.Portable.ViewModels
 		readonly ObservableRangeCollection<FilterDisplayViewModel> m_AllFilters = new ObservableRangeCollection<FilterDisplayViewModel>();
 		readonly ObservableRangeCollection<SingleNotificationViewModel> m_AllMessages = new ObservableRangeCollection<SingleNotificationViewModel>();
 
+		List<FidoCategory> m_Categories;
 		string m_Subtitle;
 
 		ICommand m_ClearAllFilters;
@@ -425,9 +426,10 @@ namespace ZennoRel.Portable.ViewModels
 			// shown until it is first turned off.
 			Settings.AddOrUpdateValue("filter_" + filter.CategoryId, newDisplayCategoryInList);
 
-			// The parent's count of selected subcategories and the subtitle follow the choice at once.
+			// The parent's count of selected subcategories, counted as GetFilters counts it, and
+			// the subtitle follow the choice at once.
 			foreach (var parent in m_AllFilters.Where(f => f.IsParent && f.CategoryId == filter.ParentCategoryId))
-				parent.SubcategoryBlurb = string.Format(Strings.subcategories_selected, m_AllFilters.Count(f => f.HasParent && f.ParentCategoryId == parent.CategoryId && f.DisplayCategoryInList));
+				parent.SubcategoryBlurb = string.Format(Strings.subcategories_selected, m_Categories.Count(c => IsSelectedSubcategory(c, parent.CategoryId)));
 			UpdateSubtitle();
 		}
 
@@ -903,6 +905,7 @@ namespace ZennoRel.Portable.ViewModels
 				// clearing them.
 				if (categories?.Count > 0)
 				{
+					m_Categories = categories;
 					m_AllFilters.Clear();
 					m_AllFilters.AddRange(GetFilters(categories), NotifyCollectionChangedAction.Add);
 				}

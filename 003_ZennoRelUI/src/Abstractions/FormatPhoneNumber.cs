@@ -6,15 +6,10 @@ namespace ZennoRel.Abstractions
     {
         /// <summary>
         /// Shows a North American number as "(801) 555-1234", or "+1 (801) 555-1234" with the
-        /// country code; any other number is shown as given. Null gives an empty text.
+        /// country code; any other number is shown as given.
         /// </summary>
         public static string FormatToPhoneUILabel(string phoneNumber)
         {
-            if (string.IsNullOrWhiteSpace(phoneNumber))
-            {
-                return string.Empty;
-            }
-
             var number = phoneNumber.Trim();
             var digits = new string(number.Where(char.IsDigit).ToArray());
 

@@ -55,6 +55,6 @@ namespace ZennoRel.Abstractions
             TeamEmailAddress = reachable ? Clean(member.EmailAddress) : string.Empty;
         }
 
-        private static string Clean(string value) => value?.Trim() ?? string.Empty;
+        private static string Clean(string value) => value.Trim();
     }
 }

@@ -58,7 +58,7 @@ namespace ZennoRel.UI.Controls
             // A pull on a disabled layout (e.g. under an open sheet) only springs back.
             var command = layout.RefreshCommand;
             var parameter = layout.CommandParameter;
-            if (layout.IsEnabled && command != null && command.CanExecute(parameter))
+            if (layout.IsEnabled && command.CanExecute(parameter))
             {
                 command.Execute(parameter);
             }

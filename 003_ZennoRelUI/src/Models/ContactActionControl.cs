@@ -5,8 +5,8 @@ namespace ZennoRel.Models
 {
     /// <summary>
     /// The parts of the profile page that its contact sheet acts on. While the sheet is open the
-    /// page under it is dimmed and takes no taps or pulls; when it closes the page comes back and
-    /// the sheet is emptied, ready for the next opening.
+    /// page under it takes no taps or pulls; when it closes the page comes back and the sheet is
+    /// emptied, ready for the next opening.
     /// </summary>
     public class ContactActionControl
     {
@@ -16,7 +16,6 @@ namespace ZennoRel.Models
         private readonly Button m_NotificationsButton;
         private readonly Grid m_GridSelector;
         private readonly ScrollDetectingListView m_NotificationsListView;
-        private readonly Image m_ProfileMainBackground;
         private readonly PullToRefreshLayout m_RefreshLayout;
         private readonly StackLayout m_StatsLayout;
         private readonly Label m_PullDownRefreshLabel;
@@ -37,7 +36,6 @@ namespace ZennoRel.Models
             m_NotificationsButton = notificationsButton;
             m_GridSelector = gridSelector;
             m_NotificationsListView = notificationsListView;
-            m_ProfileMainBackground = profileMainBackground;
             m_RefreshLayout = refreshLayout;
             m_StatsLayout = statsLayout;
             m_PullDownRefreshLabel = pullDownRefreshLabel;
@@ -71,8 +69,6 @@ namespace ZennoRel.Models
 
         private void SetPageEnabled(bool enabled)
         {
-            var opacity = enabled ? 1 : 0.5;
-
             m_GridSelector.IsEnabled = enabled;
             m_StatsButton.IsEnabled = enabled;
             m_NotificationsButton.IsEnabled = enabled;
@@ -80,11 +76,6 @@ namespace ZennoRel.Models
             m_RefreshLayout.IsEnabled = enabled;
             m_StatsLayout.IsEnabled = enabled;
             m_PullDownRefreshLabel.IsEnabled = enabled;
-
-            m_GridSelector.Opacity = opacity;
-            m_NotificationsListView.Opacity = opacity;
-            m_ProfileMainBackground.Opacity = opacity;
-            m_StatsLayout.Opacity = opacity;
         }
     }
 }

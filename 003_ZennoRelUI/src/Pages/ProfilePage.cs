@@ -2,6 +2,7 @@ using System;
 using Autofac;
 using MvvmHelpers;
 using ZennoRel.Abstractions;
+using ZennoRel.Localization;
 using ZennoRel.Portable.Helpers;
 using ZennoRel.Portable.Interfaces;
 using ZennoRel.Portable.Messaging;
@@ -27,12 +28,12 @@ namespace ZennoRel.UI.Pages
             m_ProfileMainBackground.BackgroundColor = Color.FromHex((App.Settings.SurveyAppearanceLocalNotifications[1].ToString()));
             m_GridSelector.BackgroundColor = Color.FromHex((App.Settings.SurveyAppearanceLocalNotifications[1].ToString()));
 
-            m_pullDownRefreshLabel.Text = "Pull down to refresh";
-            m_StatsButton.Text = "Stats";
-            m_NotificationsButton.Text = "Notifications";
-            m_bottomSheetPhone.Text = "Call";
-            m_bottomSheetText.Text = "Send a text";
-            m_bottomSheetEmail.Text = "Send an email";
+            m_pullDownRefreshLabel.Text = Strings.pull_down_to_refresh;
+            m_StatsButton.Text = Strings.stats;
+            m_NotificationsButton.Text = Strings.notifications;
+            m_bottomSheetPhone.Text = Strings.call;
+            m_bottomSheetText.Text = Strings.text;
+            m_bottomSheetEmail.Text = Strings.email;
         }
 
         /// <summary>
@@ -108,20 +109,6 @@ namespace ZennoRel.UI.Pages
             BellatroApp.Analytics.TrackScreen(IsDownline ? "DownlineProfile" : "Profile");
         }
 
-        /// <summary>
-        /// Back closes an open contact sheet before it leaves the page.
-        /// </summary>
-        protected override bool OnBackButtonPressed()
-        {
-            if (m_bottomSheet.IsVisible)
-            {
-                m_bottomSheet.Close();
-                return true;
-            }
-
-            return base.OnBackButtonPressed();
-        }
-
         #endregion
 
         #region Private Methods
@@ -135,11 +122,7 @@ namespace ZennoRel.UI.Pages
             m_ParentStack.Children.Clear();
             m_StackLayout.Children.Clear();
 
-            var member = m_MemberLoadModel?.Model;
-            if (member == null)
-            {
-                return;
-            }
+            var member = m_MemberLoadModel.Model;
 
             // A downline page is titled with the member's name; the tab has its own title.
             if (m_MemberLoadModel.IsDownline)
@@ -150,7 +133,7 @@ namespace ZennoRel.UI.Pages
             m_ParentStack.Children.Add(new ProfileSectionView(m_MemberLoadModel));
             m_StackLayout.Children.Add(new CycleStatusView(member));
 
-            var countryCode = AppContainer.Current.Resolve<ISettingsViewModel>().CountryCode ?? string.Empty;
+            var countryCode = AppContainer.Current.Resolve<ISettingsViewModel>().CountryCode;
             if (countryCode.ShouldShowDoublePibs())
             {
                 m_StackLayout.Children.Add(new DoublePibView(member));

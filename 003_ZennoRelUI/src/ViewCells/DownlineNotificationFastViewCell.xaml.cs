@@ -107,7 +107,8 @@ namespace ZennoRel.UI.ViewCells
 
 		void SetupContextMenu(SingleNotificationViewModel model)
 		{
-			// SetupCell runs on every binding change, recycled cells included; clearing first keeps one Delete item.
+			// SetupCell runs on every binding change, recycled cells included; clearing first keeps
+			// one Delete item.
 			var delete = new MenuItem { Text = "Delete", IsDestructive = true }; // red background
 			delete.SetBinding(MenuItem.CommandParameterProperty, new Binding("."));
 			delete.Clicked +=async delegate 
