@@ -50,7 +50,7 @@ namespace ZennoRel.Droid.Helpers
             try
             {
                 // The work runs in the background and is not awaited, so this method returns
-                // before registration finishes.
+                // before registration finishes; a failure there is logged when the task faults.
                 Task.Run(() =>
                 {
                     // Nothing happens until a "PNSToken" property has been stored.
@@ -69,7 +69,8 @@ namespace ZennoRel.Droid.Helpers
                             Registration?.RegisterDeviceAfterGcmOrApple.Execute(installationId);
                         }
                     }
-                });
+                }).ContinueWith(t => Android.Util.Log.Error(GetType().Name, t.Exception.InnerException.Message),
+                    TaskContinuationOptions.OnlyOnFaulted);
             }
             catch (Exception ex)
             {
@@ -93,7 +94,8 @@ namespace ZennoRel.Droid.Helpers
                     {
                         HubHelper.Unregister(token.ToString());
                     }
-                });
+                }).ContinueWith(t => Android.Util.Log.Error(GetType().Name, t.Exception.InnerException.Message),
+                    TaskContinuationOptions.OnlyOnFaulted);
             }
             catch (Exception ex)
             {
