@@ -21,7 +21,7 @@ namespace ZennoRel.UI.Pages
             MessageToDisplay = messageToDisplay;
             InitializeComponent();
             Title = Localization.Strings.application_error.ToUpper();
-            m_footerImage.IsVisible = false;
+            m_footerImage.IsVisible = true;
             BackgroundImageSource = "a280_loginscreen_bkgrd.png";
             if (Device.RuntimePlatform == "iOS")
             {

@@ -63,9 +63,9 @@ namespace ZennoRel.UI.Pages
                 //Set The List View To Change Color On Pull Down Refresh
                 if (Device.RuntimePlatform == Device.iOS)
                 {
-                    // Only week 1 uses the primary colour; every other week uses the secondary
-                    // one.
-                    if (calendarWeekOfGivenDay == 1)
+                    // Only image 1 uses the primary colour, as the XAML's default pairing does;
+                    // images 2 and 3 use the secondary one.
+                    if (m_backgroundImageSchedule[calendarWeekOfGivenDay - 1] == 1)
                     {
                         m_NotificationsListView.RefreshControlColor = (Color) Application.Current.Resources["PrimaryButton280"];
                     }
