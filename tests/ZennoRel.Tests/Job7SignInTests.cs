@@ -5,6 +5,7 @@ using System.Text.Json;
 using System.Threading.Tasks;
 using Xunit;
 using ZennoRel.Localization;
+using ZennoRel.Server;
 
 namespace ZennoRel.Tests
 {
@@ -99,6 +100,17 @@ namespace ZennoRel.Tests
 			// Ann's token is inside the 15-minute margin: the refresh grant renews it for an hour.
 			using (var phone = m_Jobs.Phone(annFolder))
 				Assert.StartsWith("page ZennoRelNavigationPage > MainTabsPage", phone.Run("screen"));
+
+			// Ben's token is inside the margin too, but the identity server is out of reach.
+			string closed;
+			using (var probe = ServerApp.Start("http://127.0.0.1:0", m_Jobs.DataFile))
+				closed = probe.Address;
+			using (var phone = m_Jobs.Phone(benFolder, "--host", "sts.service.example=" + closed))
+			{
+				var screen = phone.Run("screen");
+				Assert.StartsWith("page ErrorPage", screen);
+				Assert.Contains(Strings.offline_message, screen);
+			}
 
 			m_Jobs.Server.ForgetRefreshTokens();
 			// Ann's renewed token is active, so no refresh is asked; Ben's refresh token is unknown now.

@@ -137,13 +137,18 @@ namespace ZennoRel.Tests
 			var data = m_Jobs.NewDataFolder();
 			using (var phone = m_Jobs.Phone(data))
 			{
-				phone.SignIn("ann.lee", "ann-pass");
+				// A text with braces is shared as it reads.
+				m_Jobs.WithDataEdits(() =>
+				{
+					m_Jobs.EditData("\"[RANK]\": \"Gold\"", "\"[RANK]\": \"{Gold}\"");
+					phone.SignIn("ann.lee", "ann-pass");
+				});
 
 				// Newest first: 0 Ann's double PIB, 1 Ben's rank, 2 Ben's volume, ...
 				phone.Run("tap CategoryImage1");
 				var screen = phone.Run("screen");
 				Assert.Contains($"dialog \"{Strings.actions.ToUpper()}\"\n  dialog button \"Share\"\n  dialog button \"{Strings.delete}\"", screen.Replace("\r", ""));
-				Assert.Contains("share: Ben Ortiz advanced to Gold.", phone.Run("tap Share"));
+				Assert.Contains("share: Ben Ortiz advanced to {Gold}.", phone.Run("tap Share"));
 
 				// Deleted from Ben's profile list, the row leaves the team tab too.
 				phone.Run("tap Ben Ortiz");
@@ -161,7 +166,7 @@ namespace ZennoRel.Tests
 			using (var phone = m_Jobs.Phone(data))
 			{
 				var screen = phone.Run("screen");
-				Assert.Contains("Ben Ortiz advanced to Gold.", screen);
+				Assert.Contains("Ben Ortiz advanced to {Gold}.", screen);
 				Assert.DoesNotContain("1,200 BV", screen);
 				Assert.DoesNotContain("3 cycles", screen);
 			}

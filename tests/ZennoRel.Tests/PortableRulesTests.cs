@@ -1,4 +1,6 @@
 using System;
+using System.Threading.Tasks;
+using Xamarin.Forms;
 using Xunit;
 using ZennoRel.Portable.Extensions;
 using ZennoRel.Portable.Helpers;
@@ -33,6 +35,20 @@ namespace ZennoRel.Tests
 		{
 			Assert.Throws<ArgumentException>(() => "USA".ShouldShowDoublePibs());
 			Assert.Throws<ArgumentException>(() => "USA".ShouldShowTeamBuildersClub());
+		}
+
+		[Fact]
+		public async Task NavigationService_AfterANavigationThatFails_StillNavigates()
+		{
+			var service = new NavigationService();
+			var root = new ContentPage();
+			var navigation = new NavigationPage(root).Navigation;
+
+			// The page is on the stack already.
+			await Assert.ThrowsAnyAsync<Exception>(() => service.PushAsync(navigation, root, false));
+			await service.PushAsync(navigation, new ContentPage(), false);
+
+			Assert.Equal(2, navigation.NavigationStack.Count);
 		}
 
 		[Theory]

@@ -46,6 +46,19 @@ namespace ZennoRel.Tests
 		}
 
 		[Fact]
+		public void SignOut_TakesTheBearerTokenOffTheApiClient()
+		{
+			var settings = new Portable.Helpers.Settings(new Environment());
+			var http = new Portable.Helpers.HttpHelper(settings, null);
+			settings.SaveToken(new IdentityToken { AccessToken = "access" });
+			Assert.Equal("Bearer access", http.GetClient().DefaultRequestHeaders.Authorization.ToString());
+
+			settings.Clear();
+
+			Assert.Null(http.GetClient().DefaultRequestHeaders.Authorization);
+		}
+
+		[Fact]
 		public void ClearUser_ForgetsTheMember_ButKeepsTheDevice()
 		{
 			var settings = new Portable.Helpers.Settings(new Environment());

@@ -38,6 +38,8 @@ namespace ZennoRel.Portable.Helpers
                 return null;
             }
 
+            // Initialized before the support check, since some platforms set the flags there.
+            await Media.Initialize();
             if (!Media.IsPickPhotoSupported)
             {
                 MessagingUtils.SendAlert(Strings.error, Strings.pick_not_supported);
@@ -50,9 +52,6 @@ namespace ZennoRel.Portable.Helpers
                 PhotoSize = PhotoSize.Medium
             };
 
-            // Initialize is awaited right before each pick, so no separate setup call is needed
-            // before using this helper.
-            await Media.Initialize();
             return await Media.PickPhotoAsync(mediaOptions);
         }
 
@@ -67,6 +66,7 @@ namespace ZennoRel.Portable.Helpers
                 return null;
             }
 
+            await Media.Initialize();
             if (!Media.IsCameraAvailable || !Media.IsTakePhotoSupported)
             {
                 MessagingUtils.SendAlert(Strings.error, Strings.camera_not_available);
@@ -84,7 +84,6 @@ namespace ZennoRel.Portable.Helpers
                 SaveToAlbum = false
             };
 
-            await Media.Initialize();
             return await Media.TakePhotoAsync(mediaOptions);
         }
     }

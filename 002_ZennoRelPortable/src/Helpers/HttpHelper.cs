@@ -202,10 +202,9 @@ namespace ZennoRel.Portable.Helpers
             string memberName,
             bool useMainClient)
         {
-            // Serialized once, before the policy runs, so every retry sends the same JSON content
-            // object.
+            // Serialized once, before the policy runs; each attempt sends the JSON in a content
+            // object of its own, since a sent content may be disposed.
             var json = JsonConvert.SerializeObject(objectToPost, GetSettings());
-            var contentToPost = new StringContent(json, Encoding.UTF8, "application/json");
 
             var client = useMainClient ? m_Client : m_ClientWithoutHeadersOrBaseAddress;
             var waitAndRetryPolicy = Policy
@@ -225,7 +224,7 @@ namespace ZennoRel.Portable.Helpers
                     Analytics.TrackEvent(log, data);
                 }
 
-                return await client.PostAsync(url, contentToPost);
+                return await client.PostAsync(url, new StringContent(json, Encoding.UTF8, "application/json"));
             });
 
             if (policyExecutor.FinalException != null)
@@ -251,10 +250,11 @@ namespace ZennoRel.Portable.Helpers
             m_Client.DefaultRequestHeaders.Remove("Accept-Language");
 
             var token = m_SettingsViewModel.CurrentToken;
-            // A null token leaves any earlier Authorization header in place rather than clearing
-            // it.
+            // A null token also clears the header, so no request goes out with a dropped token.
             if (token != null)
                 m_Client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", token.AccessToken);
+            else
+                m_Client.DefaultRequestHeaders.Authorization = null;
 
             var cultureCode = m_SettingsViewModel.CultureCode;
 

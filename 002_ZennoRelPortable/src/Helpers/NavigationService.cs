@@ -22,10 +22,15 @@ namespace ZennoRel.Portable.Helpers
 
             s_Navigating = true;
 
-            // If this throws, the flag stays true and every later navigation call is ignored.
-            await navigation.PopModalAsync();
-
-            s_Navigating = false;
+            // Cleared in finally, so a navigation that throws does not block every later one.
+            try
+            {
+                await navigation.PopModalAsync();
+            }
+            finally
+            {
+                s_Navigating = false;
+            }
         }
 
         public async Task PushAsync(INavigation navigation, Page page, bool animate = true)
@@ -35,9 +40,14 @@ namespace ZennoRel.Portable.Helpers
 
             s_Navigating = true;
 
-            await navigation.PushAsync(page, animate);
-
-            s_Navigating = false;
+            try
+            {
+                await navigation.PushAsync(page, animate);
+            }
+            finally
+            {
+                s_Navigating = false;
+            }
         }
 
         public async Task PushModalAsync(INavigation navigation, Page page, bool animate = true)
@@ -47,9 +57,14 @@ namespace ZennoRel.Portable.Helpers
 
             s_Navigating = true;
 
-            await navigation.PushModalAsync(page, animate);
-
-            s_Navigating = false;
+            try
+            {
+                await navigation.PushModalAsync(page, animate);
+            }
+            finally
+            {
+                s_Navigating = false;
+            }
         }
     }
 }

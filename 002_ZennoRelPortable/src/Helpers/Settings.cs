@@ -265,6 +265,7 @@ namespace ZennoRel.Portable.Helpers
         {
             AppSettings.Clear(fileName);
             m_CurrentToken = null;
+            OnPropertyChanged(nameof(CurrentToken));
         }
 
         public bool Contains(string key, string fileName = null)

@@ -252,15 +252,17 @@ namespace ZennoRel.Portable.ViewModels
 
         private async Task LoginAsync()
         {
+            // Checked and set before anything else, so a second tap while a sign-in runs changes
+            // nothing.
+            if (IsBusy)
+                return;
+
             try
             {
                 Settings.Clear();
 
-                if (IsBusy)
-                    return;
-
                 Message = string.Empty;
-                Xamarin.Forms.Device.BeginInvokeOnMainThread(() => { IsBusy = true; });
+                IsBusy = true;
 
                 // Both-blank is checked first so the user gets one combined message rather than
                 // two.
@@ -287,7 +289,7 @@ namespace ZennoRel.Portable.ViewModels
 
                 var authClient = GetAuthClient();
 
-                var cancelSource = new CancellationTokenSource();
+                using var cancelSource = new CancellationTokenSource();
                 // After 60 seconds the request is cancelled. The resulting exception takes the
                 // catch path, which logs out and shows a server error.
                 cancelSource.CancelAfter(new TimeSpan(0, 0, 60));
@@ -363,6 +365,12 @@ namespace ZennoRel.Portable.ViewModels
                 var client = GetAuthClient();
                 var response = await client.RequestRefreshTokenAsync(Settings.CurrentToken.RefreshToken);
                 await HandleTokenResponse(response, true);
+            }
+            catch (Exception ex)
+            {
+                // The request could not be sent: the identity server is out of reach.
+                ErrorHandler.LogException(ex);
+                MessagingService.Current.SendMessage("navigate_to_error_page", Strings.offline_message);
             }
             finally
             {

@@ -292,7 +292,16 @@ namespace ZennoRel.Portable.ViewModels
             // Contact actions do nothing at all while shadowing.
             if ( Settings.IsShadowing ) return;
 
-            FidoBelsatorMember profile = await LoadMemberDataAsync ( memberId );
+            // A failed load has sent the error page and rethrown; the alert below follows it.
+            FidoBelsatorMember profile = null;
+            try
+            {
+                profile = await LoadMemberDataAsync ( memberId );
+            }
+            catch ( Exception ex )
+            {
+                ErrorHandler.LogException ( ex );
+            }
 
             if ( profile.IsNull ( ) )
             {
@@ -495,7 +504,15 @@ namespace ZennoRel.Portable.ViewModels
         {
             if ( Settings.IsShadowing ) return;
 
-            FidoBelsatorMember profile = await LoadMemberDataAsync ( memberId );
+            FidoBelsatorMember profile = null;
+            try
+            {
+                profile = await LoadMemberDataAsync ( memberId );
+            }
+            catch ( Exception ex )
+            {
+                ErrorHandler.LogException ( ex );
+            }
 
             if ( profile.IsNull ( ) )
             {
@@ -516,7 +533,15 @@ namespace ZennoRel.Portable.ViewModels
         {
             if ( Settings.IsShadowing ) return;
 
-            FidoBelsatorMember profile = await LoadMemberDataAsync ( memberId );
+            FidoBelsatorMember profile = null;
+            try
+            {
+                profile = await LoadMemberDataAsync ( memberId );
+            }
+            catch ( Exception ex )
+            {
+                ErrorHandler.LogException ( ex );
+            }
 
             if ( profile.IsNull ( ) )
             {

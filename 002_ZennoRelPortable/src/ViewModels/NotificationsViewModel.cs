@@ -85,14 +85,16 @@ namespace ZennoRel.Portable.ViewModels
 		/// </summary>
 		public ICommand ClearAllFilters => m_ClearAllFilters ?? (m_ClearAllFilters = new Command<bool>(async b =>
 		{
-			await ClearAllFiltersAsync(b).ContinueWith(async t => await SetupNotificationCollectionsAsync());
+			await ClearAllFiltersAsync(b);
+			await SetupNotificationCollectionsAsync();
 		}));
 
 		public ICommand DeleteNotification => m_DeleteNotification ?? (m_DeleteNotification = new Command<SingleNotificationViewModel>(async m => await DeleteNotificationAsync(m)));
 
 		public ICommand FilterSelected => m_FilterSelected ?? (m_FilterSelected = new Command<FilterDisplayViewModel>(async f =>
 		{
-			await FilterSelectedAsync(f).ContinueWith(async t => await SetupNotificationCollectionsAsync());
+			await FilterSelectedAsync(f);
+			await SetupNotificationCollectionsAsync();
 		}));
 
 		public ICommand LoadNotifications => m_LoadNotifications ?? (m_LoadNotifications = new Command(async () => await LoadNotificationsAsync()));
@@ -121,7 +123,8 @@ namespace ZennoRel.Portable.ViewModels
 
 		public ICommand SelectAllFilters => m_SelectAllFilters ?? (m_SelectAllFilters = new Command<bool>(async b =>
 		{
-			await SelectAllFiltersAsync(b).ContinueWith(async t => await SetupNotificationCollectionsAsync());
+			await SelectAllFiltersAsync(b);
+			await SetupNotificationCollectionsAsync();
 		}));
 
 		public ICommand ShowFilterMenu => m_ShowFilterMenu ?? (m_ShowFilterMenu = new Command(() => MessagingService.Current.SendMessage("navigate_filter_page")));
@@ -223,7 +226,7 @@ namespace ZennoRel.Portable.ViewModels
 			}
 			else if (choice == "Share")
 			{
-				var message = string.Format(model.FormattedNotificationText.Spans[0].Text, CultureInfo.InvariantCulture);
+				var message = model.FormattedNotificationText.Spans[0].Text;
 
 				if (!Plugin.Share.CrossShare.IsSupported)
 					return;
@@ -727,10 +730,11 @@ namespace ZennoRel.Portable.ViewModels
 		void SetupNotificationCollections(List<MemberNotificationMessage> messages, bool useExisting = false)
 		{
 			// With useExisting the already built view models are reused, and messages may then be
-			// null. A rebuild happens anyway when nothing is loaded yet, and in that case messages
-			// must not be null.
+			// null. A rebuild happens anyway when nothing is loaded yet; with no messages given it
+			// starts from none, as the loaded list was empty.
 			if (!useExisting || !m_AllMessages.Any())
 			{
+				messages = messages ?? new List<MemberNotificationMessage>();
 				ReplaceMessageTokens(messages);
 
 				messages =

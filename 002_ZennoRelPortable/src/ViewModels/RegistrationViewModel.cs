@@ -111,7 +111,7 @@ namespace ZennoRel.Portable.ViewModels
 
         #region 2. Internal Methods
 
-        async Task<bool> CreateRegistration ( )
+        async Task<bool> CreateRegistration ( bool areNotificationsAllowed )
         {
             try
             {
@@ -124,7 +124,7 @@ namespace ZennoRel.Portable.ViewModels
                     ModelName = m_DeviceInfo.Model ,
                     AppVersion = m_DeviceInfo.AppVersionName ,
                     PlatformRegistrationId = Settings.AzureRegistrationId,
-                    AreNotificationsAllowed = true
+                    AreNotificationsAllowed = areNotificationsAllowed
                 };
 
                 return await m_DataManager.AddOrUpdateItemAsync<DeviceRegistration>(m_DeviceRegistration);                
@@ -176,7 +176,7 @@ namespace ZennoRel.Portable.ViewModels
             await RegisterWithServerAsync ( true );
         }
 
-        async Task RegisterWithServerAsync ( bool sendNavigationMessage )
+        async Task RegisterWithServerAsync ( bool sendNavigationMessage , bool areNotificationsAllowed = true )
         {
             try
             {
@@ -198,11 +198,10 @@ namespace ZennoRel.Portable.ViewModels
 
                 if ( Settings.DeviceId == Guid.Empty ) deviceId = Settings.DeviceId = m_DeviceInfo.GenerateDeviceGuid;
 
-                // Always builds a new registration with AreNotificationsAllowed set to true. That
-                // replaces any flag a caller set on the earlier instance, including the false set
-                // by UnregisterDeviceAsync. The post below sends this new object, even when the
-                // local save failed.
-                await CreateRegistration ( );
+                // Always builds a new registration, with notifications allowed unless the caller
+                // unregisters. The post below sends this new object, even when the local save
+                // failed.
+                await CreateRegistration ( areNotificationsAllowed );
 
                 await m_HttpHelper.PostAsync ( m_DeviceRegistration , "Member/Register" , "RegisterWithServerAsync" , true );
 
@@ -221,9 +220,9 @@ namespace ZennoRel.Portable.ViewModels
 
         async Task UnregisterDeviceAsync ( )
         {
-            // Throws NullReferenceException if no registration was loaded or created yet.
-            m_DeviceRegistration.AreNotificationsAllowed = false;
-            await RegisterWithServerAsync ( false );
+            // The registration is built anew with notifications not allowed, so none needs to be
+            // loaded first.
+            await RegisterWithServerAsync ( false , false );
         }
 
         #endregion

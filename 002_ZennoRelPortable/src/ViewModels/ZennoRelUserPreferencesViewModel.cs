@@ -260,11 +260,11 @@ namespace ZennoRel.Portable.ViewModels
         // or the refresh check says it is due.
         if (!m_AllSettings.IsEmpty() && !NeedsToRefresh(TimeSpan.FromMinutes(30))) return;
 
-        m_AllSettings = await m_HttpHelper.GetAsync<List<FidoMemberSetting>>("Member/GetMemberSettings",
-                                                                             "LoadSettingsAsync");
-        // An empty or null server reply shows a server error and leaves the preference list as it
-        // was.
-        if (m_AllSettings.IsEmpty())
+        var allSettings = await m_HttpHelper.GetAsync<List<FidoMemberSetting>>("Member/GetMemberSettings",
+                                                                               "LoadSettingsAsync");
+        // An empty or null server reply shows a server error and leaves the preference list and
+        // the options behind it as they were.
+        if (allSettings.IsEmpty())
         {
           MessagingUtils.SendAlert(Strings.error, Strings.server_error);
           return;
@@ -272,7 +272,7 @@ namespace ZennoRel.Portable.ViewModels
 
         // Sorting by category description fixes the order in which the selected options appear in
         // the list.
-        m_AllSettings = m_AllSettings.OrderBy(x => x.CategoryDescription).ToList();
+        m_AllSettings = allSettings.OrderBy(x => x.CategoryDescription).ToList();
 
         // Categories hidden for the member's country are removed from the full list, so they can't
         // be shown or picked later either.
@@ -312,10 +312,10 @@ namespace ZennoRel.Portable.ViewModels
         return;
 
       IsBusy = true;
+      // Disposed in finally, whatever step fails.
+      MediaFile mediaFile = null;
       try
       {
-        MediaFile mediaFile = null;
-
         // The choice is compared with the localized sheet texts, so any other string, such as
         // cancel, leaves the file null and nothing happens.
         if (choice == Strings.choose_from_library)
@@ -334,7 +334,6 @@ namespace ZennoRel.Portable.ViewModels
           // When cropping yields no bytes, the photo is dropped and the current image stays.
           if (croppedBytes.IsNull())
           {
-            mediaFile.Dispose();
             return;
           }
 
@@ -354,7 +353,6 @@ namespace ZennoRel.Portable.ViewModels
           // Both pages are flagged and told about the new path so they reload the image.
           ProfilePageNeedsToUpdateImage = SettingsPageNeedsToUpdateImage = true;
           Current.SendMessage("profile_image_updated", MemberImagePath);
-          mediaFile.Dispose();
         }
       }
       catch (Exception ex)
@@ -363,6 +361,7 @@ namespace ZennoRel.Portable.ViewModels
       }
       finally
       {
+        mediaFile?.Dispose();
         IsBusy = false;
       }
     }
