@@ -292,16 +292,7 @@ namespace ZennoRel.Portable.ViewModels
             // Contact actions do nothing at all while shadowing.
             if ( Settings.IsShadowing ) return;
 
-            // A failed load has sent the error page and rethrown; the alert below follows it.
-            FidoBelsatorMember profile = null;
-            try
-            {
-                profile = await LoadMemberDataAsync ( memberId );
-            }
-            catch ( Exception ex )
-            {
-                ErrorHandler.LogException ( ex );
-            }
+            FidoBelsatorMember profile = await LoadContactMemberDataAsync ( memberId );
 
             if ( profile.IsNull ( ) )
             {
@@ -401,6 +392,23 @@ namespace ZennoRel.Portable.ViewModels
             finally
             {
                 this.IsBusy = false;
+            }
+        }
+
+        /// <summary>
+        /// For the contact commands: a failed load has sent the error page and rethrown, so it is
+        /// logged here and gives null, which the callers answer with their alert.
+        /// </summary>
+        async Task<FidoBelsatorMember> LoadContactMemberDataAsync ( long memberId )
+        {
+            try
+            {
+                return await LoadMemberDataAsync ( memberId );
+            }
+            catch ( Exception ex )
+            {
+                ErrorHandler.LogException ( ex );
+                return null;
             }
         }
 
@@ -504,15 +512,7 @@ namespace ZennoRel.Portable.ViewModels
         {
             if ( Settings.IsShadowing ) return;
 
-            FidoBelsatorMember profile = null;
-            try
-            {
-                profile = await LoadMemberDataAsync ( memberId );
-            }
-            catch ( Exception ex )
-            {
-                ErrorHandler.LogException ( ex );
-            }
+            FidoBelsatorMember profile = await LoadContactMemberDataAsync ( memberId );
 
             if ( profile.IsNull ( ) )
             {
@@ -533,15 +533,7 @@ namespace ZennoRel.Portable.ViewModels
         {
             if ( Settings.IsShadowing ) return;
 
-            FidoBelsatorMember profile = null;
-            try
-            {
-                profile = await LoadMemberDataAsync ( memberId );
-            }
-            catch ( Exception ex )
-            {
-                ErrorHandler.LogException ( ex );
-            }
+            FidoBelsatorMember profile = await LoadContactMemberDataAsync ( memberId );
 
             if ( profile.IsNull ( ) )
             {
