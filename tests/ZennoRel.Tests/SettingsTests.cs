@@ -1,4 +1,4 @@
-// Job 11 (issue 11): the settings page, the profile picture, about and the links, sign out; each on the device against
+// The settings page, the profile picture, about and the links, sign out; each on the device against
 // the in-process server.
 using System;
 using System.Collections.Generic;
@@ -13,17 +13,17 @@ using Xunit;
 namespace ZennoRel.Tests
 {
 	[Collection("Jobs")]
-	public class Job11SettingsTests
+	public class SettingsTests
 	{
 		readonly JobFixture m_Fixture;
 
-		public Job11SettingsTests(JobFixture fixture)
+		public SettingsTests(JobFixture fixture)
 		{
 			m_Fixture = fixture;
 		}
 
 		[Fact]
-		public void Job1_ChosenNotificationSettingIsShownPostedAndKept_CancelChangesNothing()
+		public void ChosenNotificationSettingIsShownPostedAndKept_CancelChangesNothing()
 		{
 			var data = m_Fixture.NewDataFolder();
 			using (var phone = m_Fixture.Phone(data))
@@ -53,7 +53,7 @@ namespace ZennoRel.Tests
 		}
 
 		[Fact]
-		public void Job2_PictureIsCroppedSavedShownAndPosted_DeniedCameraOnlyAlerts()
+		public void PictureIsCroppedSavedShownAndPosted_DeniedCameraOnlyAlerts()
 		{
 			var data = m_Fixture.NewDataFolder();
 			Directory.CreateDirectory(data);
@@ -85,7 +85,7 @@ namespace ZennoRel.Tests
 		}
 
 		[Fact]
-		public void Job3_AboutShowsVersionAndOpensSupport_LinksUseTheMembersCulture()
+		public void AboutShowsVersionAndOpensSupport_LinksUseTheMembersCulture()
 		{
 			using (var phone = m_Fixture.Phone())
 			{
@@ -105,7 +105,7 @@ namespace ZennoRel.Tests
 		}
 
 		[Fact]
-		public void Job4_SignOutClearsUnregistersAndTheNextMemberSeesOnlyTheirData()
+		public void SignOutClearsUnregistersAndTheNextMemberSeesOnlyTheirData()
 		{
 			var data = m_Fixture.NewDataFolder();
 			using (var phone = m_Fixture.Phone(data))

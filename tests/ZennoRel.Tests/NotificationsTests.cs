@@ -5,12 +5,12 @@ using ZennoRel.Localization;
 namespace ZennoRel.Tests
 {
 	/// <summary>
-	/// Issue 9 on the device against the server: the notifications tab, its filters, a message's
+	/// On the device against the server: the notifications tab, its filters, a message's
 	/// actions and a downline member's profile. Ann Lee's team in data.json: Ben Ortiz, Chloe
 	/// Martin, Eve Novak and, below them, Dev Patel and Finn Kelly.
 	/// </summary>
 	[Collection("Jobs")]
-	public class Job9NotificationsTests
+	public class NotificationsTests
 	{
 		// Ben Ortiz's volume note, and the same followed by a new note about Eve Novak.
 		const string LastNote = "\"tokens\": { \"[BV]\": \"1,200\" }, \"ageHours\": 8 }";
@@ -21,7 +21,7 @@ namespace ZennoRel.Tests
 
 		readonly JobFixture m_Jobs;
 
-		public Job9NotificationsTests(JobFixture jobs)
+		public NotificationsTests(JobFixture jobs)
 		{
 			m_Jobs = jobs;
 		}
@@ -30,7 +30,7 @@ namespace ZennoRel.Tests
 			screen.Split('\n').Select(l => l.TrimEnd('\r')).Where(l => l.StartsWith("  row ")).ToArray();
 
 		[Fact]
-		public void Job1_NotificationsTab_LoadsNewestFirst_PullReloads_AndADeletedMessageStaysHidden()
+		public void NotificationsTab_LoadsNewestFirst_PullReloads_AndADeletedMessageStaysHidden()
 		{
 			using var phone = m_Jobs.Phone();
 
@@ -59,7 +59,7 @@ namespace ZennoRel.Tests
 		}
 
 		[Fact]
-		public void Job1_NotificationsTab_ShowsTheServerErrorRow_ThenTheNoMessagesRow()
+		public void NotificationsTab_ShowsTheServerErrorRow_ThenTheNoMessagesRow()
 		{
 			m_Jobs.WithDataEdits(() =>
 			{
@@ -79,7 +79,7 @@ namespace ZennoRel.Tests
 		}
 
 		[Fact]
-		public void Job2_Filters_HideCategories_CountSubcategories_SelectAndClearAll_AndAreKeptAcrossRestarts()
+		public void Filters_HideCategories_CountSubcategories_SelectAndClearAll_AndAreKeptAcrossRestarts()
 		{
 			var data = m_Jobs.NewDataFolder();
 			using (var phone = m_Jobs.Phone(data))
@@ -132,7 +132,7 @@ namespace ZennoRel.Tests
 		}
 
 		[Fact]
-		public void Job3_MessageMenu_SharesAndDeletes_AndTheContextActionDeletes_InEveryListForGood()
+		public void MessageMenu_SharesAndDeletes_AndTheContextActionDeletes_InEveryListForGood()
 		{
 			var data = m_Jobs.NewDataFolder();
 			using (var phone = m_Jobs.Phone(data))
@@ -173,7 +173,7 @@ namespace ZennoRel.Tests
 		}
 
 		[Fact]
-		public void Job4_DownlineProfile_ShowsTheMemberAndTheirMessages_AndContactsThem()
+		public void DownlineProfile_ShowsTheMemberAndTheirMessages_AndContactsThem()
 		{
 			using var phone = m_Jobs.Phone();
 			phone.SignIn("ann.lee", "ann-pass");

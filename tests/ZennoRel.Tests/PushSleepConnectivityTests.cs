@@ -10,15 +10,15 @@ using Xunit;
 namespace ZennoRel.Tests
 {
 	/// <summary>
-	/// Issue 12 on the device against the server: push registration on landing on the tabs, sleep and
+	/// On the device against the server: push registration on landing on the tabs, sleep and
 	/// resume, the offline alert.
 	/// </summary>
 	[Collection("Jobs")]
-	public class Job12PushSleepConnectivityTests
+	public class PushSleepConnectivityTests
 	{
 		readonly JobFixture m_Jobs;
 
-		public Job12PushSleepConnectivityTests(JobFixture jobs)
+		public PushSleepConnectivityTests(JobFixture jobs)
 		{
 			m_Jobs = jobs;
 		}
@@ -26,7 +26,7 @@ namespace ZennoRel.Tests
 		static int Count(string text, string part) => Regex.Matches(text, Regex.Escape(part)).Count;
 
 		[Fact]
-		public async Task Job1_LandingOnTabs_RegistersTheTokenWithTheHubAndTheServer_OnceUntilSignOutUnregistersIt()
+		public async Task LandingOnTabs_RegistersTheTokenWithTheHubAndTheServer_OnceUntilSignOutUnregistersIt()
 		{
 			var data = m_Jobs.NewDataFolder();
 			string token;
@@ -57,7 +57,7 @@ namespace ZennoRel.Tests
 		}
 
 		[Fact]
-		public void Job2_SleepAndResume_KeepThePage_AfterFiveMinutesTheSplashLeadsBackToNewTabs()
+		public void SleepAndResume_KeepThePage_AfterFiveMinutesTheSplashLeadsBackToNewTabs()
 		{
 			var data = m_Jobs.NewDataFolder();
 			using var phone = m_Jobs.Phone(data);
@@ -88,7 +88,7 @@ namespace ZennoRel.Tests
 		}
 
 		[Fact]
-		public void Job3_Offline_ShowsTheOfflineAlertOnce_OnlineShowsNothing()
+		public void Offline_ShowsTheOfflineAlertOnce_OnlineShowsNothing()
 		{
 			using var phone = m_Jobs.Phone();
 			phone.Run("sleep");

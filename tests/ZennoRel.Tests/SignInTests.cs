@@ -10,15 +10,15 @@ using ZennoRel.Server;
 namespace ZennoRel.Tests
 {
 	/// <summary>
-	/// Issue 7 on the device against the server: first start and sign-in messages, sign-in with
+	/// On the device against the server: first start and sign-in messages, sign-in with
 	/// registration and terms, restart with a saved token, login trouble, storage denied.
 	/// </summary>
 	[Collection("Jobs")]
-	public class Job7SignInTests
+	public class SignInTests
 	{
 		readonly JobFixture m_Jobs;
 
-		public Job7SignInTests(JobFixture jobs)
+		public SignInTests(JobFixture jobs)
 		{
 			m_Jobs = jobs;
 		}
@@ -30,7 +30,7 @@ namespace ZennoRel.Tests
 		}
 
 		[Fact]
-		public void Job1_FirstStart_ShowsLoginWithVersion_AndEachSignInFailureItsMessage()
+		public void FirstStart_ShowsLoginWithVersion_AndEachSignInFailureItsMessage()
 		{
 			using var phone = m_Jobs.Phone(null, "--version-name", "3.1.4", "--version-code", "31");
 
@@ -49,7 +49,7 @@ namespace ZennoRel.Tests
 		}
 
 		[Fact]
-		public async Task Job2_SignIn_RegistersTheDevice_AndTermsLinksSignOutAndAcceptWork()
+		public async Task SignIn_RegistersTheDevice_AndTermsLinksSignOutAndAcceptWork()
 		{
 			m_Jobs.Server.Reset();
 			try
@@ -84,7 +84,7 @@ namespace ZennoRel.Tests
 		}
 
 		[Fact]
-		public void Job3_Restart_UsesTheSavedToken_RefreshesInsideTheMargin_AndAnUnknownRefreshTokenExpiresTheSession()
+		public void Restart_UsesTheSavedToken_RefreshesInsideTheMargin_AndAnUnknownRefreshTokenExpiresTheSession()
 		{
 			var annFolder = m_Jobs.NewDataFolder();
 			var benFolder = m_Jobs.NewDataFolder();
@@ -121,7 +121,7 @@ namespace ZennoRel.Tests
 		}
 
 		[Fact]
-		public void Job4_LoginTrouble_OpensEachHelpUrl_AndReturnsToLogin()
+		public void LoginTrouble_OpensEachHelpUrl_AndReturnsToLogin()
 		{
 			using var phone = m_Jobs.Phone();
 
@@ -135,7 +135,7 @@ namespace ZennoRel.Tests
 		}
 
 		[Fact]
-		public void Job5_StorageDenied_SignInEndsOnTheErrorPage()
+		public void StorageDenied_SignInEndsOnTheErrorPage()
 		{
 			using var phone = m_Jobs.Phone(null, "--deny", "Storage");
 

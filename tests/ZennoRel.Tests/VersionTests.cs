@@ -7,24 +7,24 @@ using ZennoRel.Server;
 namespace ZennoRel.Tests
 {
 	/// <summary>
-	/// Job 8: the version check at the splash, the upgrade and retirement pages, the error page and the reset
+	/// The version check at the splash, the upgrade and retirement pages, the error page and the reset
 	/// after an upgrade of the app, on the device against the server.
 	/// </summary>
 	[Collection("Jobs")]
-	public class Job8VersionTests
+	public class VersionTests
 	{
 		const string Android110 = "\"versionNumber\": \"1.1.0\", \"isBreaking\": false, \"url\": \"https://play.google.com/store/apps/details?id=com.zennorel.app\"";
 		const string RetirementUrl = "https://www.vendor.example/retired";
 
 		readonly JobFixture m_Fixture;
 
-		public Job8VersionTests(JobFixture fixture)
+		public VersionTests(JobFixture fixture)
 		{
 			m_Fixture = fixture;
 		}
 
 		[Fact]
-		public void Job2_BreakingVersion_ShowsTheUpgradePage()
+		public void BreakingVersion_ShowsTheUpgradePage()
 		{
 			m_Fixture.WithDataEdits(() =>
 			{
@@ -48,7 +48,7 @@ namespace ZennoRel.Tests
 		}
 
 		[Fact]
-		public void Job3_RetirementVersion_ShowsTheRetirementPage()
+		public void RetirementVersion_ShowsTheRetirementPage()
 		{
 			m_Fixture.WithDataEdits(() =>
 			{
@@ -67,7 +67,7 @@ namespace ZennoRel.Tests
 
 		/// <summary>A second server plays the stopped one: its port is closed, then it is started again on it.</summary>
 		[Fact]
-		public void Job4_ServerStopped_ShowsTheErrorPage()
+		public void ServerStopped_ShowsTheErrorPage()
 		{
 			var folder = m_Fixture.NewDataFolder();
 			using (var phone = m_Fixture.Phone(folder))
@@ -97,7 +97,7 @@ namespace ZennoRel.Tests
 		}
 
 		[Fact]
-		public void Job5_NewerAppVersion_ClearsSettingsAndRebuildsTheDatabase()
+		public void NewerAppVersion_ClearsSettingsAndRebuildsTheDatabase()
 		{
 			var folder = m_Fixture.NewDataFolder();
 			var database = Path.Combine(folder, "files", "notifications.db");

@@ -12,15 +12,15 @@ using ZennoRel.Portable.ViewModels;
 namespace ZennoRel.Tests
 {
 	/// <summary>
-	/// Issue 10 on the device against the server: the my-profile tab shows the signed-in member's
+	/// On the device against the server: the my-profile tab shows the signed-in member's
 	/// figures, switches to the member's own messages, reloads on a pull and opens the settings.
 	/// </summary>
 	[Collection("Jobs")]
-	public class Job10ProfileTests
+	public class ProfileTests
 	{
 		readonly JobFixture m_Jobs;
 
-		public Job10ProfileTests(JobFixture jobs)
+		public ProfileTests(JobFixture jobs)
 		{
 			m_Jobs = jobs;
 		}
@@ -29,7 +29,7 @@ namespace ZennoRel.Tests
 			screen.Split('\n').Single(l => l.StartsWith("label [LastUpdated] "));
 
 		[Fact]
-		public void Job10_MyProfile_ShowsTheServersFigures_MessagesPullAndSettings()
+		public void MyProfile_ShowsTheServersFigures_MessagesPullAndSettings()
 		{
 			using var phone = m_Jobs.Phone();
 			phone.SignIn("ann.lee", "ann-pass");
@@ -88,9 +88,9 @@ namespace ZennoRel.Tests
 	/// spans and the member id).
 	/// </summary>
 	[Collection("DeviceHost")]
-	public class Job10ProfileFiguresTests : DataFolderTests
+	public class ProfileFiguresTests : DataFolderTests
 	{
-		public Job10ProfileFiguresTests()
+		public ProfileFiguresTests()
 		{
 			DeviceHost.MainThreadId = Environment.CurrentManagedThreadId;
 			Xamarin.Forms.Forms.Init(new MainActivity(), null);
