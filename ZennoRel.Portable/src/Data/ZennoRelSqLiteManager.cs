@@ -166,8 +166,7 @@ namespace ZennoRel.Portable.Data
             await CreateTableAsync<T>();
 
             // Loads every row with its full object graph, so the cost grows with all related data.
-            var all = await m_Connection.GetAllWithChildrenAsync<T>(recursive: true);
-            return all;
+            return await m_Connection.GetAllWithChildrenAsync<T>(recursive: true);
         }
     }
 }

@@ -8,18 +8,18 @@ namespace ZennoRel.Portable.Extensions
         {
             // The age is measured against UtcNow, so the input must be UTC or the result shifts by
             // the local offset.
-            TimeSpan end = DateTime.UtcNow - dtToConvert;
+            TimeSpan age = DateTime.UtcNow - dtToConvert;
 
             // The largest whole unit wins, so 26 hours gives " 1d". Ten seconds or less, or a
             // future time, gives " now".
-            if (end.Days >= 1)
-                return " " + end.Days + "d";
-            else if (end.Hours >= 1)
-                return " " + end.Hours + "h";
-            else if (end.Minutes >= 1)
-                return " " + end.Minutes + "m";
-            else if (end.Seconds > 10)
-                return " " + end.Seconds + "s";
+            if (age.Days >= 1)
+                return " " + age.Days + "d";
+            else if (age.Hours >= 1)
+                return " " + age.Hours + "h";
+            else if (age.Minutes >= 1)
+                return " " + age.Minutes + "m";
+            else if (age.Seconds > 10)
+                return " " + age.Seconds + "s";
             else
                 return " now";
         }

@@ -12,7 +12,7 @@ namespace ZennoRel.Portable.FromCrossImage
         /// PublicationOnly lets racing threads each resolve and keeps the first result. A resolve
         /// exception is not cached, so a later access tries again.
         /// </summary>
-        static readonly Lazy<ICropImage> s_Implementation = new Lazy<ICropImage>(CreateMedia
+        static readonly Lazy<ICropImage> s_Implementation = new Lazy<ICropImage>(CreateCropImage
             , System.Threading.LazyThreadSafetyMode.PublicationOnly);
 
         /// <summary>
@@ -30,7 +30,7 @@ namespace ZennoRel.Portable.FromCrossImage
             }
         }
 
-        static ICropImage CreateMedia()
+        static ICropImage CreateCropImage()
         {
             // The platform project must register ICropImage in the container before first access.
             return AppContainer.Current.Resolve<ICropImage>();

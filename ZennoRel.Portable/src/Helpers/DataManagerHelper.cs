@@ -37,12 +37,12 @@ namespace ZennoRel.Portable.Helpers
 			var cache = await m_Manager.CreateTableAsync<CategoryCacheInfo>();
 			var device = await m_Manager.CreateTableAsync<DeviceRegistration>();
 			var feature = await m_Manager.CreateTableAsync<FeaturedTileCacheInfo>();
-			var member = await m_Manager.CreateTableAsync<FidoMemberSetting>();
+			var settings = await m_Manager.CreateTableAsync<FidoMemberSetting>();
 			var message = await m_Manager.CreateTableAsync<MemberNotificationMessage>();
 			var actions = await m_Manager.CreateTableAsync<NotificationAction>();
 			var parents = await m_Manager.CreateTableAsync<ParentCategoryCacheInfo>();
             
-            return cache && device && feature && member && message && actions && parents;
+            return cache && device && feature && settings && message && actions && parents;
 		}
 
 		/// <summary>

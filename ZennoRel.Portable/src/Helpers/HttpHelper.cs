@@ -128,7 +128,7 @@ namespace ZennoRel.Portable.Helpers
             // together. Each attempt also has its own 60 second HttpClient timeout.
             var combinedPolicy = Policy.WrapAsync(Policy.TimeoutAsync(60), waitAndRetryPolicy);
 
-            var policyExecutor = await combinedPolicy.ExecuteAndCaptureAsync(async () =>
+            var policyResult = await combinedPolicy.ExecuteAndCaptureAsync(async () =>
             {
                 // An event is tracked on every attempt, including retries, and only when the
                 // caller's member name is known.
@@ -146,13 +146,13 @@ namespace ZennoRel.Portable.Helpers
 
             // ExecuteAndCapture catches the final failure, whether retries ran out or the timeout
             // fired, so it is rethrown here for the caller.
-            if (policyExecutor.FinalException != null)
-                throw policyExecutor.FinalException;
+            if (policyResult.FinalException != null)
+                throw policyResult.FinalException;
 
-            if (!policyExecutor.Result.IsSuccessStatusCode)
-                throw new Exception($"A call from {memberName} failed with status code {policyExecutor.Result.StatusCode}");
+            if (!policyResult.Result.IsSuccessStatusCode)
+                throw new Exception($"A call from {memberName} failed with status code {policyResult.Result.StatusCode}");
 
-            return policyExecutor.Result;
+            return policyResult.Result;
         }
 
         JsonSerializerSettings GetSettings()
@@ -214,7 +214,7 @@ namespace ZennoRel.Portable.Helpers
             // The overall POST budget is 100 seconds for all attempts, compared with 60 for GET.
             var combinedPolicy = Policy.WrapAsync(Policy.TimeoutAsync(100), waitAndRetryPolicy);
 
-            var policyExecutor = await combinedPolicy.ExecuteAndCaptureAsync(async () =>
+            var policyResult = await combinedPolicy.ExecuteAndCaptureAsync(async () =>
             {
                 if (!memberName.IsBlank())
                 {
@@ -227,13 +227,13 @@ namespace ZennoRel.Portable.Helpers
                 return await client.PostAsync(url, new StringContent(json, Encoding.UTF8, "application/json"));
             });
 
-            if (policyExecutor.FinalException != null)
-                throw policyExecutor.FinalException;
+            if (policyResult.FinalException != null)
+                throw policyResult.FinalException;
 
-            if (!policyExecutor.Result.IsSuccessStatusCode)
-                throw new Exception($"A call from {memberName} failed with status code {policyExecutor.Result.StatusCode}");
+            if (!policyResult.Result.IsSuccessStatusCode)
+                throw new Exception($"A call from {memberName} failed with status code {policyResult.Result.StatusCode}");
 
-            return policyExecutor.Result;
+            return policyResult.Result;
         }
 
 

@@ -31,7 +31,7 @@ namespace ZennoRel.Portable.Helpers
         /// </summary>
         static bool IsForDownline(string imageUrl)
         {
-            string categoryId = string.Empty;
+            string imageType = string.Empty;
             const string imageTypeKey = "&categoryImageType=";//2 == Downline
 
             if (imageUrl.Contains("no_messages"))
@@ -41,9 +41,9 @@ namespace ZennoRel.Portable.Helpers
             // comparison fail.
             int startIndex = imageUrl.IndexOf(imageTypeKey) + imageTypeKey.Length;
             int endIndex = imageUrl.Length;
-            categoryId = imageUrl.Substring(startIndex, endIndex - startIndex);
+            imageType = imageUrl.Substring(startIndex, endIndex - startIndex);
 
-            if (categoryId == "2")
+            if (imageType == "2")
                 return true;
 
             return false;
@@ -69,37 +69,37 @@ namespace ZennoRel.Portable.Helpers
         static string MappingIconQA(string categoryid,bool isForDownline)
         {
             string imageiosname = string.Empty;
-            string personal = "_personal.png";
+            string suffix = "_personal.png";
             if(isForDownline){
                 // Downline icons use the _team suffix; for example id 3 downline gives
                 // a280_cat_3_team.png.
-                personal = "_team.png";
+                suffix = "_team.png";
             }
             // Convert.ToInt16 throws on non-numeric text or values beyond 32767.
             if(Convert.ToInt16(categoryid) <= 8)
             {
-                imageiosname = "a280_cat_" + categoryid + personal;
+                imageiosname = "a280_cat_" + categoryid + suffix;
             }
             else{
                 switch(categoryid)
                 {
                     case "16" :
-                        imageiosname = "a280_cat_PRO9_QA16" + personal;
+                        imageiosname = "a280_cat_PRO9_QA16" + suffix;
                         break;
                     case "24" :
-                        imageiosname = "a280_cat_PRO14_QA24" + personal;
+                        imageiosname = "a280_cat_PRO14_QA24" + suffix;
                         break;
                     case "22" :
-                        imageiosname = "a280_cat_PROD15_QA22" + personal;
+                        imageiosname = "a280_cat_PROD15_QA22" + suffix;
                         break;
                     case "23" :
-                         imageiosname = "a280_cat_PRO16_QA23" + personal;
+                         imageiosname = "a280_cat_PRO16_QA23" + suffix;
                         break;
                     case "19" :
-                         imageiosname = "a280_cat_PRO12_QA19" + personal;
+                         imageiosname = "a280_cat_PRO12_QA19" + suffix;
                         break;
                     case "20" :
-                         imageiosname = "a280_cat_PRO13_QA20" + personal;
+                         imageiosname = "a280_cat_PRO13_QA20" + suffix;
                         break;
 
                 }
@@ -115,35 +115,35 @@ namespace ZennoRel.Portable.Helpers
           static string MappingIconPROD(string categoryid,bool isForDownline)
         {
             string imageiosname = string.Empty;
-            string personal = "_personal.png";
+            string suffix = "_personal.png";
 
             if(isForDownline){
-                personal = "_team.png";
+                suffix = "_team.png";
             }
             if(Convert.ToInt16(categoryid) <= 8)
             {
-                imageiosname = "a280_cat_" + categoryid + personal;
+                imageiosname = "a280_cat_" + categoryid + suffix;
             }
             else{
                 switch(categoryid)
                 {
                     case "9":
-                        imageiosname = "a280_cat_PRO9_QA16" + personal;
+                        imageiosname = "a280_cat_PRO9_QA16" + suffix;
                         break;
                     case "14" :
-                        imageiosname = "a280_cat_PRO14_QA24" + personal;
+                        imageiosname = "a280_cat_PRO14_QA24" + suffix;
                         break;
                     case "15" :
-                        imageiosname = "a280_cat_PROD15_QA22" + personal;
+                        imageiosname = "a280_cat_PROD15_QA22" + suffix;
                         break;
                     case "16" :
-                         imageiosname = "a280_cat_PRO16_QA23" + personal;
+                         imageiosname = "a280_cat_PRO16_QA23" + suffix;
                         break;
                     case "12" :
-                        imageiosname = "a280_cat_PRO12_QA19" + personal;
+                        imageiosname = "a280_cat_PRO12_QA19" + suffix;
                         break;
                     case "13" :
-                        imageiosname = "a280_cat_PRO13_QA20" + personal;
+                        imageiosname = "a280_cat_PRO13_QA20" + suffix;
                         break;
 
                 }
@@ -158,34 +158,34 @@ namespace ZennoRel.Portable.Helpers
            static string MappingIconSTG(string categoryid,bool isForDownline)
         {
             string imageiosname = string.Empty;
-            string personal = "_personal.png";
+            string suffix = "_personal.png";
             if(isForDownline){
-                personal = "_team.png";
+                suffix = "_team.png";
             }
             if(Convert.ToInt16(categoryid) <= 8)
             {
-                imageiosname = "a280_cat_" + categoryid + personal;
+                imageiosname = "a280_cat_" + categoryid + suffix;
             }
             else{
                 switch(categoryid)
                 {
                     case "9":
-                        imageiosname = "a280_cat_PRO9_QA16" + personal;
+                        imageiosname = "a280_cat_PRO9_QA16" + suffix;
                         break;
                     case "14" :
-                        imageiosname = "a280_cat_PRO14_QA24" + personal;
+                        imageiosname = "a280_cat_PRO14_QA24" + suffix;
                         break;
                     case "15" :
-                        imageiosname = "a280_cat_PROD15_QA22" + personal;
+                        imageiosname = "a280_cat_PROD15_QA22" + suffix;
                         break;
                     case "16" :
-                         imageiosname = "a280_cat_PRO16_QA23" + personal;
+                         imageiosname = "a280_cat_PRO16_QA23" + suffix;
                         break;
                     case "12" :
-                        imageiosname = "a280_cat_PRO12_QA19" + personal;
+                        imageiosname = "a280_cat_PRO12_QA19" + suffix;
                         break;
                     case "13" :
-                        imageiosname = "a280_cat_PRO13_QA20" + personal;
+                        imageiosname = "a280_cat_PRO13_QA20" + suffix;
                         break;
 
                 }

@@ -73,19 +73,19 @@ namespace ZennoRel.Portable.ViewModels
             IndicatorPercentage = 0f;
             var maxPercentage = Convert.ToSingle(CurrentBv / BvRequired);
 
-            var leftPerTick = 0.05f;
+            var stepPerTick = 0.05f;
 
             for( var x = 0; x <= 19; x++)
             {
                 // Once the next step would reach the target, the value snaps to the exact ratio
                 // instead of overshooting it. For example, a ratio of 0.12 gives 0.05, 0.10, then
                 // 0.12.
-                if(IndicatorPercentage + leftPerTick >= maxPercentage)
+                if(IndicatorPercentage + stepPerTick >= maxPercentage)
                 {
                     IndicatorPercentage = maxPercentage;
                     break;
                 }
-                IndicatorPercentage += leftPerTick;
+                IndicatorPercentage += stepPerTick;
                 // Each tick waits 30 ms on iOS and 15 ms elsewhere, so a full sweep takes about
                 // 0.6 s or 0.3 s.
                 var millisecondsDelay = Xamarin.Forms.Device.RuntimePlatform == Xamarin.Forms.Device.iOS ? 30 : 15;

@@ -26,10 +26,10 @@ namespace ZennoRel.Portable.ViewModels
         {
 
             Title = "LOGIN ASSISTANCE";
-            ForgotBelsatorUsername = new Command(ExecuteForgotBelsatorUsernameAsync);
-            ForgotPassword = new Command(ExecuteForgotPasswordAsync);
+            ForgotBelsatorUsername = new Command(ExecuteForgotBelsatorUsername);
+            ForgotPassword = new Command(ExecuteForgotPassword);
             ReturnToLoginPage = new Command(ExecuteReturnToLoginPage);
-            ContactCustomerCare = new Command(ExecuteContactCustomerCareAsync);
+            ContactCustomerCare = new Command(ExecuteContactCustomerCare);
             m_DeviceInformation = deviceInformation;
         }
 
@@ -41,23 +41,22 @@ namespace ZennoRel.Portable.ViewModels
         /// A blank culture falls back to "en-us". The culture fills the {cc} path segment, so
         /// "en-ca" gives /en-ca/contact-us.
         /// </summary>
-        private void ExecuteContactCustomerCareAsync()
+        private void ExecuteContactCustomerCare()
         {
             var culture = Settings.CultureCode.IsBlank() ? "en-us" : Settings.CultureCode;
             const string url = "https://www.vendor.example/{cc}/contact-us?utm_source=zennorel&utm_medium=app";
 
-            var _formatForCulture = url.Replace("{cc}", culture);
             // The returned task is not awaited, so the command returns before the browser opens.
-            Launcher.OpenAsync(new Uri(_formatForCulture));
+            Launcher.OpenAsync(new Uri(url.Replace("{cc}", culture)));
         }
 
-        private void ExecuteForgotBelsatorUsernameAsync()
+        private void ExecuteForgotBelsatorUsername()
         {
             // Both forgot-credential commands open fixed external pages in the system browser.
             Launcher.OpenAsync(new Uri("https://backoffice.vendor.example/ForgotUsername?utm_source=zennorel&utm_medium=app"));
         }
 
-        private void ExecuteForgotPasswordAsync()
+        private void ExecuteForgotPassword()
         {
             Launcher.OpenAsync(new Uri("https://backoffice.vendor.example/ForgotPassword?utm_source=zennorel&utm_medium=app"));
         }

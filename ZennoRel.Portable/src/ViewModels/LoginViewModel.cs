@@ -60,7 +60,7 @@ namespace ZennoRel.Portable.ViewModels
             m_DeviceInformation = deviceInformation;
         }
 
-        public ICommand ForgotPassword => m_ForgotPassword ?? (m_ForgotPassword = new Command(NavigateToForgotPasswordUrl));
+        public ICommand ForgotPassword => m_ForgotPassword ?? (m_ForgotPassword = new Command(NavigateToLoginTrouble));
 
         public ICommand Login => m_Login ?? (m_Login = new Command(async () => await LoginAsync()));
 
@@ -331,7 +331,7 @@ namespace ZennoRel.Portable.ViewModels
             }
         }
 
-        private void NavigateToForgotPasswordUrl()
+        private void NavigateToLoginTrouble()
         {
             MessagingService.Current.SendMessage("login_trouble_page");
         }

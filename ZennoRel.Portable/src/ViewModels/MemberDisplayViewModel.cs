@@ -52,19 +52,19 @@ namespace ZennoRel.Portable.ViewModels
         {
             // Subscribes on construction; the matching Unsubscribe is in Teardown, so a torn-down
             // screen stops receiving photo updates.
-            MessagingService.Current.Subscribe<string>("profile_image_updated", UpdateImageLocationAsync);
+            MessagingService.Current.Subscribe<string>("profile_image_updated", UpdateImageLocation);
         }
 
-        private void UpdateImageLocationAsync(IMessagingService obj, string str)
+        private void UpdateImageLocation(IMessagingService sender, string imagePath)
         {
             // A null or empty path is ignored, so the current photo stays on screen.
-            if (string.IsNullOrEmpty(str))
+            if (string.IsNullOrEmpty(imagePath))
                 return;
             // Clearing the path first makes the change notification fire even when the new path
             // equals the old one. A refreshed photo saved to the same location would otherwise not
             // reload, because SetProperty skips equal values.
             MemberImagePath = string.Empty;
-            MemberImagePath = str;
+            MemberImagePath = imagePath;
         }
 
         public TimeSpan CacheDuration => TimeSpan.FromMinutes(5);

@@ -158,10 +158,10 @@ namespace ZennoRel.Portable.ViewModels
 
         #region 2. Internal Methods
 
-        static FormattedString GetBvRemainingDisplay ( decimal bvRequired )
+        static FormattedString GetBvRemainingDisplay ( decimal bvRemaining )
         {
             var result = new FormattedString ( );
-            result.Spans.Add ( GetSpan ( bvRequired.ToString ( "0" ) , true ) );
+            result.Spans.Add ( GetSpan ( bvRemaining.ToString ( "0" ) , true ) );
             result.Spans.Add ( new Span { Text = Environment.NewLine } );
             result.Spans.Add ( GetSpan ( Strings.more_needed , false ) );
 
@@ -237,8 +237,8 @@ namespace ZennoRel.Portable.ViewModels
             int secondPieCount = Math.Min ( overAll , couponReq );
             model.SecondTeamBuilderImageSource = GetCouponImageSource ( secondPieCount );
 
-            int numWithCurrent = couponReq * 2;
-            overAll = enrollerClubCountAll - numWithCurrent;
+            int firstTwoPiesCount = couponReq * 2;
+            overAll = enrollerClubCountAll - firstTwoPiesCount;
             if ( overAll <= 0 ) return;
 
             int enrollerClubCountMonth = member.EnrollersClubCountMonth;
@@ -246,7 +246,7 @@ namespace ZennoRel.Portable.ViewModels
             // two pies, the month count is replaced with the overflow past two pies. This keeps
             // the third pie from counting enrollments already shown in the first two.
             if ( enrollerClubCountAll == enrollerClubCountMonth
-            || enrollerClubCountAll - enrollerClubCountMonth < numWithCurrent )
+            || enrollerClubCountAll - enrollerClubCountMonth < firstTwoPiesCount )
             {
                 enrollerClubCountMonth = overAll;
             }
@@ -378,8 +378,7 @@ namespace ZennoRel.Portable.ViewModels
             {
                 this.IsBusy = true;
 
-                FidoBelsatorMember member  = await this.m_HttpHelper.GetAsync < FidoBelsatorMember > ( $"Member/GetMember/{memberId}" , "LoadMemberDataAsync" , true );
-                return member;
+                return await this.m_HttpHelper.GetAsync < FidoBelsatorMember > ( $"Member/GetMember/{memberId}" , "LoadMemberDataAsync" , true );
             }
             catch ( Exception ex )
             {
@@ -443,7 +442,7 @@ namespace ZennoRel.Portable.ViewModels
                 SetProfileDisplayValues ( SignedInMember , member );
                 // Sends a navigation message on every successful load, to the main tabs or to the
                 // terms page depending on terms acceptance.
-                VerifyMemberAsync ( member );
+                VerifyMember ( member );
 
                 Settings.IsShadowing = member.IsShadowing;
             }
@@ -558,12 +557,12 @@ namespace ZennoRel.Portable.ViewModels
             else
             {
                 // Cycle Data
-                bool useBvLeftGreater = member.CurrentCycleBvLeft < member.CurrentCycleBvRight; // Use whichever value is LOWER
+                bool isLeftBvLower = member.CurrentCycleBvLeft < member.CurrentCycleBvRight; // Use whichever value is LOWER
 
                 CycleDisplayViewModel leftCycleModel = memberModel.LeftCycleModel;
                 CycleDisplayViewModel rightCycleModel = memberModel.RightCycleModel;
-                leftCycleModel.BvRequired = useBvLeftGreater ? 300 : 600;
-                rightCycleModel.BvRequired = useBvLeftGreater ? 600 : 300;
+                leftCycleModel.BvRequired = isLeftBvLower ? 300 : 600;
+                rightCycleModel.BvRequired = isLeftBvLower ? 600 : 300;
                 // CurrentBv is derived from the target minus what is still needed. Example: target
                 // 300 with 120 needed gives 180 and an indicator of 0.6. The result can go
                 // negative if the server reports more needed than the target.
@@ -581,7 +580,7 @@ namespace ZennoRel.Portable.ViewModels
                 rightCycleModel.IsDownline = m_IsDownline;
                 memberModel.TotalCyclesDisplay = string.Format ( Strings.total_cycles , member.TotalCycles.ToString ( "0" ) );
 
-                memberModel.LastUpdatedDate = DateTime.Now.ToLocalTime ( ).ToString ( );
+                memberModel.LastUpdatedDate = DateTime.Now.ToString ( );
             }
         }
 
@@ -639,7 +638,7 @@ namespace ZennoRel.Portable.ViewModels
             SetMemberOptOutStatus ( memberModel );
         }
 
-        void VerifyMemberAsync ( FidoBelsatorMember member )
+        void VerifyMember ( FidoBelsatorMember member )
         {
             Settings.FirstLogin = false;
             Settings.IsLoggedIn = true;

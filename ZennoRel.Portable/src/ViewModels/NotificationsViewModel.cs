@@ -347,9 +347,9 @@ namespace ZennoRel.Portable.ViewModels
 			{
 				// The master list entry is only flagged, so filters and member pages built later
 				// skip it. The visible lists drop the row at once.
-				var downlineNotification = m_AllMessages.FirstOrDefault(n => n.Id == id);
-				if (downlineNotification != null)
-					downlineNotification.IsDeleted = true;
+				var masterNotification = m_AllMessages.FirstOrDefault(n => n.Id == id);
+				if (masterNotification != null)
+					masterNotification.IsDeleted = true;
 
 				// update the UI instantly
 				var notificationForNotificationsTab = NotificationsForNotificationsTab.FirstOrDefault(i => i.Id == id);
@@ -552,10 +552,9 @@ namespace ZennoRel.Portable.ViewModels
 				// The request always asks for the last 31 days, matching the cut-off in IsTooOld.
 				// Messages older than that are neither fetched nor kept.
 				var goBackDate = DateTime.UtcNow.Subtract(TimeSpan.FromDays(31));
-				var lastSyncDate = goBackDate;
 				// The date is formatted with the en-us culture so the query string has the same
 				// shape whatever the device language is.
-				var url = "Notification/GetMessages?date=" + lastSyncDate.ToString(new CultureInfo("en-us"));
+				var url = "Notification/GetMessages?date=" + goBackDate.ToString(new CultureInfo("en-us"));
 				var finalList = new List<MemberNotificationMessage>();
 				// Filters are loaded first because SetupNotificationCollections only shows
 				// messages whose category has a matching filter. With no filters the team tab

@@ -66,7 +66,6 @@ namespace ZennoRel.Portable.ViewModels
 
         private void ExecuteReturnToLoginPage()
         {
-            System.Threading.Tasks.Task.Delay(0);
             // Returning to login goes through the same "sign_out" message the terms screen sends.
             MessagingService.Current.SendMessage("sign_out");
         }

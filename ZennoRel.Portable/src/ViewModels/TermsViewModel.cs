@@ -30,8 +30,8 @@ namespace ZennoRel.Portable.ViewModels
 
             // The link commands are built here; the accept and sign-out commands are built lazily
             // on first read.
-            TermsOfUse = new Xamarin.Forms.Command(TermsOfUseAsync);
-            PrivacyAndCookiePolicy = new Xamarin.Forms.Command(PrivacyAndCookiePolicyAsync);
+            TermsOfUse = new Xamarin.Forms.Command(ExecuteTermsOfUse);
+            PrivacyAndCookiePolicy = new Xamarin.Forms.Command(ExecutePrivacyAndCookiePolicy);
         }
 
         public ICommand AcceptTerms => m_AcceptTerms ??
@@ -46,7 +46,7 @@ namespace ZennoRel.Portable.ViewModels
             base.Teardown();
         }
 
-        private void TermsOfUseAsync()
+        private void ExecuteTermsOfUse()
         {
             // A blank culture code falls back to "en-us", which replaces the "{cc}" placeholder,
             // e.g. ".../{cc}/terms" becomes ".../en-us/terms".
@@ -56,7 +56,7 @@ namespace ZennoRel.Portable.ViewModels
             Launcher.OpenAsync(new Uri(url));
         }
 
-        private void PrivacyAndCookiePolicyAsync()
+        private void ExecutePrivacyAndCookiePolicy()
         {
             var cc = Settings.CultureCode.IsBlank() ? "en-us" : Settings.CultureCode;
             var url = AppConstants.PRIVACY_POLICY.Replace("{cc}", cc);

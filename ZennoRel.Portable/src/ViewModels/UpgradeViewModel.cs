@@ -65,7 +65,6 @@ namespace ZennoRel.Portable.ViewModels
 
         private void ExecuteReturnToLoginPage()
         {
-            System.Threading.Tasks.Task.Delay(0);
             // Returning to login goes through the "sign_out" message.
             MessagingService.Current.SendMessage("sign_out");
         }

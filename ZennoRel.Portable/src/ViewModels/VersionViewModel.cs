@@ -89,9 +89,9 @@ namespace ZennoRel.Portable.ViewModels
                     // decides.
                     var breakingVersion = versions.First(x => x.IsBreaking && x.OperatingSystem == m_OsType);
                     if(breakingVersion.VersionNumber.Trim() == RetirementVersion)
-                        Settings.RetirementUrl = versions.First(x => x.IsBreaking && x.OperatingSystem == m_OsType).Url;
+                        Settings.RetirementUrl = breakingVersion.Url;
                     else
-                        Settings.UpgradeUrl = versions.First(x => x.IsBreaking && x.OperatingSystem == m_OsType).Url;
+                        Settings.UpgradeUrl = breakingVersion.Url;
 
                     MessagingService.Current.SendMessage(breakingVersion.VersionNumber.Trim() == RetirementVersion ? "navigate_app_retirement" : "navigate_upgrade");
                 }

@@ -464,14 +464,14 @@ namespace ZennoRel.Portable.ViewModels
       }
     }
 
-    private void UpdateProfileImage(string str)
+    private void UpdateProfileImage(string imagePath)
     {
-      if (string.IsNullOrEmpty(str))
+      if (string.IsNullOrEmpty(imagePath))
         return;
       // Clearing the path first makes the following set raise a change even when the new path
       // equals the old one, so bound images reload after the file was overwritten in place.
       MemberImagePath = string.Empty;
-      MemberImagePath = str;
+      MemberImagePath = imagePath;
     }
 
     #region ViewModelBase interface implementations
