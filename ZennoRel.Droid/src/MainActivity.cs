@@ -31,7 +31,7 @@ namespace ZennoRel.Droid
         {
             get
             {
-                return Android.App.Application.Context.ApplicationContext.PackageManager.GetPackageInfo(Android.App.Application.Context.PackageName, (PackageInfoFlags)0).VersionName;
+                return Android.App.Application.Context.ApplicationContext.PackageManager.GetPackageInfo(Android.App.Application.Context.PackageName, 0).VersionName;
             }
         }
 

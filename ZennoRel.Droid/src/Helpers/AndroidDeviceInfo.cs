@@ -125,7 +125,7 @@ namespace ZennoRel.Droid.Helpers
 
 		public DeviceOrientations GetOrientation()
 		{
-			var rotation = WindowManager.JavaCast<IWindowManager>().DefaultDisplay.Rotation;
+			var rotation = WindowManager.DefaultDisplay.Rotation;
 			switch (rotation)
 			{
 				case SurfaceOrientation.Rotation0:
@@ -178,16 +178,13 @@ namespace ZennoRel.Droid.Helpers
 
 		public static byte[] Sha512Bytes(this string tekst)
 		{
-			byte[] dataSHA512;
 			// ASCII encoding replaces every non-ASCII character with '?' before hashing.
 			var encoding = new System.Text.ASCIIEncoding();
 			byte[] data = encoding.GetBytes(tekst);
 			using (var hasher = new System.Security.Cryptography.SHA512Managed())
 			{
-				dataSHA512 = hasher.ComputeHash(data);
+				return hasher.ComputeHash(data);
 			}
-
-			return dataSHA512;
 		}
 	}
 }

@@ -43,7 +43,7 @@ namespace ZennoRel.Droid.Helpers
         }
 
         /// <summary>
-        /// Register For Push Notifica­tions
+        /// Register For Push Notifications
         /// </summary>
         public void RegisterForPushNotifications()
         {
@@ -62,11 +62,11 @@ namespace ZennoRel.Droid.Helpers
                         // after success do nothing.
                         if (string.IsNullOrEmpty(Settings.AzureRegistrationId))
                         {
-                            var installationId = HubHelper?.Register(token.ToString(), Settings.MemberId);
+                            var registrationId = HubHelper?.Register(token.ToString(), Settings.MemberId);
 
                             // The result goes to the command even when it is null, which happens
                             // when the hub helper is missing or registration failed.
-                            Registration?.RegisterDeviceAfterGcmOrApple.Execute(installationId);
+                            Registration?.RegisterDeviceAfterGcmOrApple.Execute(registrationId);
                         }
                     }
                 }).ContinueWith(t => Android.Util.Log.Error(GetType().Name, t.Exception.InnerException.Message),
@@ -80,7 +80,7 @@ namespace ZennoRel.Droid.Helpers
 
 
         /// <summary>
-        /// Unregister For Push Notifica­tions
+        /// Unregister For Push Notifications
         /// </summary>
         public void UnRegisterPushNotifications()
         {

@@ -25,23 +25,23 @@ namespace ZennoRel.Droid.NativeHttp
 
 		readonly TaskCompletionSource<Response> m_Tcs = new TaskCompletionSource<Response>();
 
-		public void OnFailure(Request p0, JavaIOException p1)
+		public void OnFailure(Request request, JavaIOException exception)
 		{
 			// A failed host-name check is recognised only by this exact message text. It becomes a
 			// WebException with TrustFailure status so callers can tell it from other I/O errors.
 			// Any other wording falls through to the plain Java exception.
-			if (p1.Message == "'" + p0.Url().Host + "' was not verified")
+			if (exception.Message == "'" + request.Url().Host + "' was not verified")
 			{
-				m_Tcs.TrySetException(new WebException(p1.LocalizedMessage, WebExceptionStatus.TrustFailure));
+				m_Tcs.TrySetException(new WebException(exception.LocalizedMessage, WebExceptionStatus.TrustFailure));
 				return;
 			}
 
-			m_Tcs.TrySetException(p1);
+			m_Tcs.TrySetException(exception);
 		}
 
-		public void OnResponse(Response p0)
+		public void OnResponse(Response response)
 		{
-			m_Tcs.TrySetResult(p0);
+			m_Tcs.TrySetResult(response);
 		}
 	}
 

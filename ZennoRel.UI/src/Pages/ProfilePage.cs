@@ -22,11 +22,10 @@ namespace ZennoRel.UI.Pages
         public ProfilePage ()  
         {  
             InitializeComponent (); 
-            // Index 1 of SurveyAppearanceLocalNotifications must exist and its ToString() must
-            // give a hex colour that Color.FromHex accepts. The background image and the tab
-            // selector share this colour.
-            m_ProfileMainBackground.BackgroundColor = Color.FromHex((App.Settings.SurveyAppearanceLocalNotifications[1].ToString()));
-            m_GridSelector.BackgroundColor = Color.FromHex((App.Settings.SurveyAppearanceLocalNotifications[1].ToString()));
+            // Index 1 of SurveyAppearanceLocalNotifications must exist and be a hex colour that
+            // Color.FromHex accepts. The background image and the tab selector share this colour.
+            m_ProfileMainBackground.BackgroundColor = Color.FromHex(App.Settings.SurveyAppearanceLocalNotifications[1]);
+            m_GridSelector.BackgroundColor = Color.FromHex(App.Settings.SurveyAppearanceLocalNotifications[1]);
 
             m_pullDownRefreshLabel.Text = Strings.pull_down_to_refresh;
             m_StatsButton.Text = Strings.stats;
